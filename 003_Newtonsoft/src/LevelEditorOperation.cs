@@ -1,0 +1,7 @@
+/// <summary>
+/// Only one member, so every operation is BoardChanged.
+/// </summary>
+public enum LevelEditorOperation
+{
+    BoardChanged
+}
