@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Melbevia.Core;
+using Radiant.Core;
 
-namespace Melbevia.Boxes
+namespace Radiant.Boxes
 {
     public static class BoardFactory
     {

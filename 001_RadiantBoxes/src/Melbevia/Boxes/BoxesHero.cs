@@ -1,4 +1,4 @@
-namespace Melbevia.Boxes
+namespace Radiant.Boxes
 {
     public class BoxesHero : ABoxesBoardObject
     {
