@@ -175,5 +175,9 @@ namespace Radiant.Boxes
             // A null map becomes an empty one, so ActionToTokenMap is never null.
             ActionToTokenMap = actionToTokenMap ?? new Dictionary<ABoxesAction, TToken>();
         }
+
+        public BoxesActionTree(IActionTreeNode<BoxesGameBoard, ABoxesAction> root) : this(root, null)
+        {
+        }
     }
 }

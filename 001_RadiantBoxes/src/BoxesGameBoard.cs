@@ -116,6 +116,18 @@ namespace Radiant.Boxes
                 this._heroLocation = BoardObjects.FirstOrDefault(i => i.Value.Type == BoardObjectType.PlayerCharacter).Key;
         }
 
+        /// <summary>
+        /// An empty board: no hero, victory location, stars or objects, and default tiles.
+        /// </summary>
+        public BoxesGameBoard(int boardWidth, int boardHeight)
+            : this(boardWidth, boardHeight, false, false, null, null, 0)
+        {
+        }
+
+        public BoxesGameBoard() : this(0, 0)
+        {
+        }
+
         #endregion
 
         #region Properties

@@ -18,6 +18,8 @@ namespace Radiant.Boxes
         public String Solution;
         public String PreAssembled;
         public bool IsForcedTutorial;
+        public String Name;
+        public String LevelPackName;
 
         public LevelInfo() {}
 
