@@ -185,9 +185,9 @@ public abstract class AToken : UIBehaviour, IPointerClickHandler, IPointerDownHa
     }
     void Update()
     {
-        // Wait tokens, tutorial-spawned tokens and preassembled tokens never fade or slide into
+        // Start tokens, tutorial-spawned tokens and preassembled tokens never fade or slide into
         // place here.
-        if (TokenType == ActionType.Wait || IsTutorialSpawnedToken)
+        if (TokenType == ActionType.OnStart || IsTutorialSpawnedToken)
         {
             return;
         }
@@ -257,7 +257,7 @@ public abstract class AToken : UIBehaviour, IPointerClickHandler, IPointerDownHa
             totalHeight += child.LayoutElement.preferredHeight;
             totalHeight += child.DefaultPlacement.LayoutElement.preferredHeight;
 
-            if(child.TokenType == ActionType.If || child.TokenType == ActionType.WhileLoop)
+            if(child.TokenType == ActionType.If || child.TokenType == ActionType.RepeatUntil)
             {
                 // If and WhileLoop tokens are cast to TwoBranchToken to add their inner branch
                 // height. Any other class with those types would throw here.

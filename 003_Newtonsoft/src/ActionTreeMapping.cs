@@ -19,7 +19,7 @@ public class TreeNodeMapping<TMapping>
 public static class ActionTreeUtils
 {
     /// <summary>
-    /// For simple actions the "in" node is the next action in sequence; for While and IfElse it is
+    /// For simple actions the "in" node is the next action in sequence; for RepeatUntil and If it is
     /// the inside branch.
     /// </summary>
     public static IActionTreeNode<BoxesGameBoard, ABoxesAction> InNode(this IActionTreeNode<BoxesGameBoard, ABoxesAction> node)
@@ -27,12 +27,12 @@ public static class ActionTreeUtils
         switch (node.Action.Type)
         {
             case ActionType.Forward:
-            case ActionType.TurnClockwise:
-            case ActionType.TurnCounterclockwise:
-            case ActionType.Repeat:
+            case ActionType.Right:
+            case ActionType.Left:
+            case ActionType.Backward:
                 return (node as ISimpleActionNode<BoxesGameBoard, ABoxesAction>).NextNode;
-            case ActionType.While:
-            case ActionType.IfElse:
+            case ActionType.RepeatUntil:
+            case ActionType.If:
                 return (node as ITwoBranchNode<BoxesGameBoard, ABoxesAction>).InsideBranch;
             default:
                 return null;
@@ -40,14 +40,14 @@ public static class ActionTreeUtils
     }
 
     /// <summary>
-    /// Only While and IfElse have an "out" node; every other type returns null.
+    /// Only RepeatUntil and If have an "out" node; every other type returns null.
     /// </summary>
     public static IActionTreeNode<BoxesGameBoard, ABoxesAction> OutNode(this IActionTreeNode<BoxesGameBoard, ABoxesAction> node)
     {
         switch (node.Action.Type)
         {
-            case ActionType.While:
-            case ActionType.IfElse:
+            case ActionType.RepeatUntil:
+            case ActionType.If:
                 return (node as ITwoBranchNode<BoxesGameBoard, ABoxesAction>).OutsideBranch;
             default:
                 return null;

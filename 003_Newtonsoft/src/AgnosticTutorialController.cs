@@ -3,8 +3,10 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
-using Managers;
+using static Managers;
 using Radiant.Core.ActionTree;
+using Radiant.Boxes;
+using Radiant.Boxes.Action;
 using UnityEngine.UI;
 
 using BoxesActionType = Radiant.Boxes.Action.ActionType;
@@ -89,7 +91,7 @@ public class AgnosticTutorialController : MonoBehaviour, IPointerClickHandler, I
             _overlayShown = true;
             OverlayTutorial[] tutorials;
 
-            if (GameEditionManager.ActiveEdition == Edition.BoxIsland)
+            if (GameEditionManager.ActiveEdition == GameEdition.BoxIsland)
             {
                 tutorials = BoxIslandOverlay;
             }
@@ -249,9 +251,9 @@ public class AgnosticTutorialController : MonoBehaviour, IPointerClickHandler, I
             return new TreeDifference(correctNode.Action, userNode.Action, userNode.Data, Radiant.Boxes.Condition.ConditionType.None);
         }
 
-        // If/While nodes of the same type still differ when their condition colours differ. That
+        // If/RepeatUntil nodes of the same type still differ when their condition colours differ. That
         // case has no placement, only a colour to pick.
-        if (correctNode.Action.Type == BoxesActionType.If || correctNode.Action.Type == BoxesActionType.While)
+        if (correctNode.Action.Type == BoxesActionType.If || correctNode.Action.Type == BoxesActionType.RepeatUntil)
         {
             Radiant.Boxes.Condition.ConditionType correct = (correctNode.Action as Radiant.Core.Actions.IConditionalAction<BoxesGameBoard, Radiant.Boxes.BoxesConditional>).Condition.Type;
             Radiant.Boxes.Condition.ConditionType user = (userNode.Action as Radiant.Core.Actions.IConditionalAction<BoxesGameBoard, Radiant.Boxes.BoxesConditional>).Condition.Type;

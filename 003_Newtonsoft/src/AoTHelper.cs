@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using Radiant.Boxes;
-using Radiant.Boxes.Board;
 using Radiant.Boxes.Parser;
 using Radiant.Core;
 using Radiant.Core.Board;
-using Radiant.Math.Algebra;
 
 internal static class AoTHelper
 {
@@ -22,10 +20,10 @@ internal static class AoTHelper
         // Each concrete UnityBoardObject type created from prefabs needs a line here, so that its
         // generic instantiation exists in ahead-of-time builds.
         PrefabRegistry.Instantiate<BoardObjectType, UnityBoardObject<LineOfSightEnemy>>(BoardObjectType.LineOfSightEnemy);
-        PrefabRegistry.Instantiate<BoardObjectType, UnityBoardObject<BoxesHero>>(BoardObjectType.BoxesHero);
+        PrefabRegistry.Instantiate<BoardObjectType, UnityBoardObject<BoxesHero>>(BoardObjectType.PlayerCharacter);
         PrefabRegistry.Instantiate<BoardObjectType, UnityBoardObject<StaticEnemy>>(BoardObjectType.StaticEnemy);
-        PrefabRegistry.Instantiate<BoardObjectType, UnityBoardObject<SimpleBoardObject>>(BoardObjectType.SimpleBoardObject);
-        PrefabRegistry.Instantiate<BoardObjectType, UnityBoardObject<MovableBox>>(BoardObjectType.Box);
+        PrefabRegistry.Instantiate<BoardObjectType, UnityBoardObject<SimpleBoardObject>>(BoardObjectType.PlayerTrail);
+        PrefabRegistry.Instantiate<BoardObjectType, UnityBoardObject<MovableBox>>(BoardObjectType.MovableBox);
         
         //static allocations
         //I know this code doesn't make sense, but we need to check the constructors we are using

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using RadiantBoxes.SceneState;
 using SmartLocalization;
-using Stores.Facebook;
 using UnityEngine;
 using UnityEngine.UI;
 

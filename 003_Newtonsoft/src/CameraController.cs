@@ -200,7 +200,7 @@ public class CameraController : MonoBehaviour
     }
 
     static Vector3 GetZoomVector(int boardWidth) {
-        var defaultBoardSizeAt16_9 = UIController.AspectRatio == AspectRatio.SixteenByNine ? ZOOM_FOR_16_9_Aspect : ZOOM_FOR_4_3_Aspect;
+        var defaultBoardSizeAt16_9 = UIController.AspectRatio == AspectRatio.RATIO_1_5 ? ZOOM_FOR_16_9_Aspect : ZOOM_FOR_4_3_Aspect;
         // Zoom grows by 0.1 per tile of width: a width of 7 at 16:9 gives 0.5 + 0.7 = 1.2.
         var scaleDifference = boardWidth/10.0f;
 

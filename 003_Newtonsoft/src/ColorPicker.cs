@@ -1,7 +1,6 @@
 using Assets.Code.Token;
 using Radiant.Boxes;
 using Radiant.Boxes.Condition;
-using Radiant.Boxes.Tasks.Controls;
 using Radiant.Core;
 using System;
 using System.Collections.Generic;
@@ -137,12 +136,12 @@ public class ColorPicker : MonoBehaviour
     }
 
     /// <summary>
-    /// Undefined gets empty sprites (both null) instead of a lookup; any other pair with no entry
+    /// None gets empty sprites (both null) instead of a lookup; any other pair with no entry
     /// throws KeyNotFoundException.
     /// </summary>
     public ConditionalSprites GetSpriteForCondition(ConditionType conditionType, EnvironmentType envType)
     {
-        if (conditionType == ConditionType.Undefined)
+        if (conditionType == ConditionType.None)
             return new ConditionalSprites();
 
         ConditionalSprites sprites = Mapping[new EnvironmentConditionMap(conditionType, envType)];
@@ -201,19 +200,19 @@ public class ColorPicker : MonoBehaviour
             switch (pallet.Key)
             {
                 case ColorButtonType.Yellow:
-                    state = allTiles.Any(t => t.Value == TileType.Yellow);
+                    state = allTiles.Any(t => t.Value == TileType.YellowTile);
                     break;
 
                 case ColorButtonType.Blue:
-                    state = allTiles.Any(t => t.Value == TileType.Blue);
+                    state = allTiles.Any(t => t.Value == TileType.BlueTile);
                     break;
 
                 case ColorButtonType.Red:
-                    state = allTiles.Any(t => t.Value == TileType.Red);
+                    state = allTiles.Any(t => t.Value == TileType.RedTile);
                     break;
 
                 case ColorButtonType.Green:
-                    state = allTiles.Any(t => t.Value == TileType.Green);
+                    state = allTiles.Any(t => t.Value == TileType.GreenTile);
                     break;
             }
             pallet.Value.gameObject.SetActive(state);

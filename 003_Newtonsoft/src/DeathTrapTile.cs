@@ -9,7 +9,7 @@ internal class DeathTrapTile : Tile, IInteractableWorldObject
     public void Interact(RaycastHit hit, float touchPressure)
     {
         // Dark forest death tiles show no fluid splash on touch.
-        if (Type != TileType.DeathTile || EnvironmentController.CurrentEnvironment == EnvironmentType.ForestDark)
+        if (Type != TileType.FallThroughDeathTrapTile || EnvironmentController.CurrentEnvironment == EnvironmentType.ForestDark)
             return;
 
         EnvironmentController.SpawnFluidParticles(hit, touchPressure);
@@ -23,7 +23,7 @@ internal class DeathTrapTile : Tile, IInteractableWorldObject
         if (!EnvironmentController.IsDyingObject(movableObject))
             return;
 
-        if (Type == TileType.DeathTile)
+        if (Type == TileType.FallThroughDeathTrapTile)
         {
             if (EnvironmentController.CurrentEnvironment != EnvironmentType.ForestDark)
                 EnvironmentController.PlayFallThroughTrapParticles(transform.position);
@@ -31,7 +31,7 @@ internal class DeathTrapTile : Tile, IInteractableWorldObject
             EnvironmentController.PlayFallThroughTrapSound(movableObject.Type, false);
             movableObject.ShrinkAndDestroy(0, 2f);
         }
-        else if (Type == TileType.CrushTrap)
+        else if (Type == TileType.CollisionDeathTrapTile)
         {
             // Collider is disabled first so the object cannot trigger again during its delayed
             // shrink.

@@ -200,16 +200,16 @@ public class EnvironmentController : MonoBehaviour {
 
 		switch(type)
 		{
-		case BoardObjectType.Hero:
+		case BoardObjectType.PlayerCharacter:
 			sound = exception ? s_instance.HeroFallException : s_instance.HeroFall;
 			break;
 
-		case BoardObjectType.Wanderer:
-		case BoardObjectType.AdvancedWanderer:
+		case BoardObjectType.StaticEnemy:
+		case BoardObjectType.LineOfSightEnemy:
 			sound = exception ? s_instance.EnemyFallException : s_instance.EnemyFall;
 			break;
 
-		case BoardObjectType.UtilityBlock:
+		case BoardObjectType.MovableBox:
 			sound = exception ? s_instance.MovableBoxFallException : s_instance.MovableBoxFall;
 			break;
 		}
@@ -226,19 +226,19 @@ public class EnvironmentController : MonoBehaviour {
 		
 		switch(type)
 		{
-		case BoardObjectType.Hero:
+		case BoardObjectType.PlayerCharacter:
 			sound = s_instance.HeroCollide;
 			break;
 			
-		case BoardObjectType.Wanderer:
+		case BoardObjectType.StaticEnemy:
 			sound = s_instance.EnemyCollide;
 			break;
 			
-		case BoardObjectType.AdvancedWanderer:
+		case BoardObjectType.LineOfSightEnemy:
 			sound = s_instance.EnemyCollide;
 			break;
 			
-		case BoardObjectType.UtilityBlock:
+		case BoardObjectType.MovableBox:
 			sound = s_instance.MovableBoxCollide;
 			break;
 		}

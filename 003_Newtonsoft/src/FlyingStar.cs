@@ -1,5 +1,4 @@
 using System;
-using RadiantBoxes.Core.Math;
 using UnityEngine;
 using UnityEngine.UI;
 

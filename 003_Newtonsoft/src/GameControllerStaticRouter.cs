@@ -1,4 +1,3 @@
-using Radiant.Boxes.Board;
 using UnityEngine;
 
 /// <summary>

@@ -22,7 +22,7 @@ public class HeroTrail : UnityBoardObject<SimpleBoardObject>
 
         Tile tile = GetComponentInParent<Tile>();
 
-        _isColoredTile = tile.Type != TileType.White;
+        _isColoredTile = tile.Type != TileType.WhiteTile;
 
         // Only the prefab matching the tile colour is turned on and grown from zero over one
         // second.

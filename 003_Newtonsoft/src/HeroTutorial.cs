@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Managers;
+using static Managers;
 
 public class HeroTutorial : MonoBehaviour, IPointerDownHandler
 {

@@ -1,5 +1,4 @@
 using Radiant.Core;
-using Radiant.Core.Commands;
 using UnityEngine;
 
 public class InteractableCoconutTree : MonoBehaviour, IInteractableWorldObject

@@ -30,7 +30,7 @@ public class LOSEnemyVision : MonoBehaviour
     /// <summary>
     /// Objects that do not block sight, so vision over them counts as clear.
     /// </summary>
-    private readonly IEnumerable<BoardObjectType> _nonObscuringObjects = new[] { BoardObjectType.DoorBlocker };
+    private readonly IEnumerable<BoardObjectType> _nonObscuringObjects = new[] { BoardObjectType.PlayerTrail };
 
     public bool Showing { get; private set; }
 

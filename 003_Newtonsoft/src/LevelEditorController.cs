@@ -168,18 +168,18 @@ public class LevelEditorController : MonoBehaviour
         seperator.transform.localScale = Vector3.one;
         seperator.GetComponentInChildren<Text>().text = "Tiles:";
         yield return null;
-        foreach (TileType tileType in Utils.EnumValues<TileType>())
+        foreach (TileType tileType in Radiant.Core.Utils.EnumValues<TileType>())
         {
-            // DeathSpot, Mushroom and None never get a tool button.
-            if (tileType == TileType.DeathSpot) continue;
+            // EdgeTile, DeathTrap and None never get a tool button.
+            if (tileType == TileType.EdgeTile) continue;
             if (PrefabRegistry.ExsitsPrefab(tileType))
             {
                 TileManipulator manipulator = Instantiate(TileManipulatorPrefab);
                 AddManipulator(manipulator);
                 manipulator.Setup(tileType);
-                if (tileType == TileType.Unblockable)
+                if (tileType == TileType.WhiteTile)
                 {
-                    // Unblockable becomes the tool active at start, without its toggle being
+                    // WhiteTile becomes the tool active at start, without its toggle being
                     // switched on.
                     CurrentManipulator = manipulator;
                 }
@@ -191,14 +191,14 @@ public class LevelEditorController : MonoBehaviour
         seperator.transform.SetParent(manipulatorPanel.transform);
         seperator.transform.localScale = Vector3.one;
         seperator.GetComponentInChildren<Text>().text = "Board Objects:";
-        foreach (BoardObjectType boardObjType in Utils.EnumValues<BoardObjectType>())
+        foreach (BoardObjectType boardObjType in Radiant.Core.Utils.EnumValues<BoardObjectType>())
         {
-            if (boardObjType == BoardObjectType.Mushroom) continue;
+            if (boardObjType == BoardObjectType.DeathTrap) continue;
             if (boardObjType == BoardObjectType.None) continue;
             
             // Line-of-sight enemies use their own placer prefab, which goes through AddManipulator
             // like the tile tool.
-            if(boardObjType == BoardObjectType.ShutterEnemyLineOfSight)
+            if(boardObjType == BoardObjectType.LineOfSightEnemy)
             {
                 LevelEditorLineOfSigthtEnemyPlacer LOSPlacer = Instantiate(LOSEnemyPlacerPrefab);
                 AddManipulator(LOSPlacer);

@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Melbevia.Boxes;
-using Melbevia.Boxes.Parser;
-using Melbevia.Core;
-using Melbevia.Core.Actions;
-using Melbevia.Boxes.Action;
+using Radiant.Boxes;
+using Radiant.Boxes.Parser;
+using Radiant.Core;
+using Radiant.Boxes.Action;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -138,10 +137,10 @@ public class LevelEditorSavePanel : MonoBehaviour
             UpdateJsonOuptput();
         };
 
-        foreach (ActionType actionType in Utils.EnumValues<ActionType>())
+        foreach (ActionType actionType in Radiant.Core.Utils.EnumValues<ActionType>())
         {
-            // Animation is never offered as a toolbox choice.
-            if (actionType == ActionType.Animation)
+            // OnStart is never offered as a toolbox choice.
+            if (actionType == ActionType.OnStart)
             {
                 continue;
             }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Melbevia.Boxes;
-using Melbevia.Boxes.Action;
+using Radiant.Boxes;
+using Radiant.Boxes.Action;
 
 /// <summary>
 /// Snapshot of an editor session: board and operation history, toolbox selection and camera

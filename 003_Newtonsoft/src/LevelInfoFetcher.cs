@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using AssetBundles;
-using Managers;
+using static Managers;
 using UnityEngine;
 
 /// <summary>

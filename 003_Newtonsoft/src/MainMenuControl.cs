@@ -84,9 +84,9 @@ public class MainMenuControl : MonoBehaviour {
             var cameraEndPoint = CameraEndDefault;
             // An aspect of at least 1.5 counts as landscape; 16:9 (about 1.78) pans to the
             // landscape end point and 4:3 (about 1.33) keeps the default.
-            var ratio = Camera.main.aspect >= 1.5f ? AspectRatio.Landscape : AspectRatio.Portrait;
+            var ratio = Camera.main.aspect >= 1.5f ? AspectRatio.RATIO_1_5 : AspectRatio.RATIO_4_3;
 
-            if (ratio == AspectRatio.Landscape) {
+            if (ratio == AspectRatio.RATIO_1_5) {
                 cameraEndPoint = CameraEndLandscape;
             }
 

@@ -116,17 +116,17 @@ public class OnStartToken : SimpleToken
 
         switch (node.Action.Type)
         {
-            case ActionType.Dig:
-            case ActionType.Material:
-            case ActionType.Method:
-            case ActionType.Property:
+            case ActionType.Forward:
+            case ActionType.Left:
+            case ActionType.Right:
+            case ActionType.Backward:
                 return new TreeNodeMapping<IPlacement>(node.Action)
                 {
                     Data = placement,
                     InNode = PlacementNode(actionMap, (node as ISimpleActionNode<BoxesGameBoard,ABoxesAction>).NextNode, actionMap[node.Action].DefaultPlacement)
                 };
-            case ActionType.Ifthenelse:
-            case ActionType.Repeat:
+            case ActionType.If:
+            case ActionType.RepeatUntil:
                 return new TreeNodeMapping<IPlacement>(node.Action)
                 {
                     Data = placement,
@@ -223,13 +223,13 @@ public class OnStartToken : SimpleToken
 
         switch (node.Action.Type)
         {
-            case ActionType.Dig:
-            case ActionType.Material:
-            case ActionType.Method:
-            case ActionType.Property:
+            case ActionType.Forward:
+            case ActionType.Left:
+            case ActionType.Right:
+            case ActionType.Backward:
                 return ConstructSimpleToken(node as ISimpleActionNode<BoxesGameBoard, ABoxesAction>, placement);
-            case ActionType.Ifthenelse:
-            case ActionType.Repeat:
+            case ActionType.If:
+            case ActionType.RepeatUntil:
                 return ConstructTwoBranchToken(node as ITwoBranchNode<BoxesGameBoard, ABoxesAction>, placement);
             case ActionType.OnStart:
             default:

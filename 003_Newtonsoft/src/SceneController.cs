@@ -1,6 +1,6 @@
 using System.Collections;
 using BoxIsland.IAP;
-using Managers;
+using static Managers;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;

@@ -1,5 +1,5 @@
 using Radiant.Boxes.Action;
-using Managers;
+using static Managers;
 using Radiant.Boxes;
 using System.Collections.Generic;
 using System.Linq;

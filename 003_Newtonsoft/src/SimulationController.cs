@@ -319,23 +319,23 @@ public class SimulationController : MonoBehaviour
     }
 
     /// <summary>
-    /// Unknown types are logged and give Direction.Default.
+    /// Unknown types are logged and give Direction.None.
     /// </summary>
     private static Direction ActionTypeToDirection(ActionType moveAction)
     {
         switch(moveAction)
         {
-            case ActionType.MoveDown:
-                return Direction.Down;
-            case ActionType.MoveLeft:
-                return Direction.Left;
-            case ActionType.MoveUp:
-                return Direction.Up;
-            case ActionType.MoveRight:
-                return Direction.Right;
+            case ActionType.Backward:
+                return Direction.South;
+            case ActionType.Left:
+                return Direction.West;
+            case ActionType.Forward:
+                return Direction.North;
+            case ActionType.Right:
+                return Direction.East;
         }
         Debug.Log("Could not convert move action to direction.");
-        return Direction.Default;
+        return Direction.None;
     }
     #endregion
 

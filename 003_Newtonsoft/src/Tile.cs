@@ -111,7 +111,7 @@ public class Tile : MonoBehaviour, IPrefabInitializer<TileType>
         // Trails and collectables do not occupy a tile; returns null when nothing else stands on
         // it.
         return GetComponentsInChildren<UnityBoardObject>()
-            .FirstOrDefault(i => i.Type != BoardObjectType.PlayerTrail && i.Type != BoardObjectType.CollectableItem);
+            .FirstOrDefault(i => i.Type != BoardObjectType.PlayerTrail && i.Type != BoardObjectType.Star);
     }
 
     public void RemoveTile()

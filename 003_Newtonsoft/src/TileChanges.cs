@@ -1,4 +1,4 @@
-using Melbevia.Boxes;
+using Radiant.Boxes;
 using UnityEngine;
 
 /// <summary>

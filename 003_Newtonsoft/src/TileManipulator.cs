@@ -1,7 +1,5 @@
-using Melbevia.Boxes;
+using Radiant.Boxes;
 using UnityEngine;
-using Melbevia.Boxes.HeroManagement;
-using Melbevia.Boxes.BoardObjects;
 using UnityEngine.UI;
 
 public class TileManipulator : MonoBehaviour, IManipulator
@@ -21,7 +19,7 @@ public class TileManipulator : MonoBehaviour, IManipulator
         {
             switch (this.ObjectToPlace)
             {
-                case BoardObjectType.Hero:
+                case BoardObjectType.PlayerCharacter:
                     // The hero change uses the single BoxesHero instance rather than a new object.
                     return new TileChanges
                     {
@@ -29,7 +27,7 @@ public class TileManipulator : MonoBehaviour, IManipulator
                         PlacingHero = true,
                         BoardObject = BoxesHero.Instance
                     };
-                case BoardObjectType.Victory:
+                case BoardObjectType.BalloonPatch:
                     return TileChanges.PlaceVictoryObject();
                 case BoardObjectType.Star:
                     return TileChanges.PlaceStarObject();

@@ -17,9 +17,9 @@ public class TokenPoolController : MonoBehaviour
         new Dictionary<ActionType, int>()
         {
             { ActionType.Forward, 2 },
-            { ActionType.TurnClockwise, 2 },
-            { ActionType.TurnCounterclockwise, 2 },
-            { ActionType.While, 2 }
+            { ActionType.Right, 2 },
+            { ActionType.Left, 2 },
+            { ActionType.RepeatUntil, 2 }
         };
 
     private static List<AToken> _allTokens = new List<AToken>();
@@ -113,12 +113,12 @@ public class TokenPoolController : MonoBehaviour
         switch (tokenType)
         {
             case ActionType.Forward:
-            case ActionType.TurnClockwise:
-            case ActionType.TurnCounterclockwise:
-            case ActionType.Repeat:
+            case ActionType.Right:
+            case ActionType.Left:
+            case ActionType.Backward:
                 return _instance.SimpleTokenPrefab;
-            case ActionType.While:
-            case ActionType.IfElse:
+            case ActionType.RepeatUntil:
+            case ActionType.If:
                 return _instance.TwoBranchTokenPrefab;
             case ActionType.OnStart:
                 return _instance.OnStartTokenPrefab;

@@ -29,7 +29,7 @@ public class TwoBranchToken : AToken, IConditionalToken
         get
         {
             // Any type other than IfCondition gets the repeat colour.
-            return TokenType == ActionType.IfCondition ? IfTokenDesaturatedColor : RepeatTokenDesaturatedColor;
+            return TokenType == ActionType.If ? IfTokenDesaturatedColor : RepeatTokenDesaturatedColor;
         }
     }
 
@@ -194,7 +194,7 @@ public class TwoBranchToken : AToken, IConditionalToken
         {
             outsideBranchActions = tokenToNest.GetActionTreeNode(registerTokenCallback);
         }
-        if (TokenType == ActionType.IfCondition)
+        if (TokenType == ActionType.If)
         {
             var ifNode = ActionFactory.MakeifNode(Condition, insideBranchActions, outsideBranchActions);
             registerTokenCallback(ifNode.Action, this);
@@ -244,7 +244,7 @@ public class TwoBranchToken : AToken, IConditionalToken
         GetComponentInChildren<Text>().text = Managers.LanguageManager.GetTextValue(tokenText);
         // Only "if" tokens swap icon, text shadow and backgrounds. Repeat tokens keep the prefab's
         // look.
-        if (type == ActionType.IfCondition)
+        if (type == ActionType.If)
         {
             var i = 0;
             IfIcon.IconComponent.sprite = IfIcon.IconSprite;

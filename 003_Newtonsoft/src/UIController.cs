@@ -287,9 +287,8 @@ public class UIController : MonoBehaviour
 		
 		var allTokens = OnStartToken.GetAllChildTokens();
 		var allTokensWithPossibleColorCondition = allTokens.Select(token => new { token = token, twoBranchToken = token as TwoBranchToken });
-		// Every two-branch token with a Color condition type is selected, whatever colour it
-		// already holds.
-		var allEmptyColorConditionTokens = allTokensWithPossibleColorCondition.Where(a => a.twoBranchToken != null && a.twoBranchToken.ConditionType == ConditionType.Color);
+		// Two-branch tokens with no colour chosen yet (ConditionType.None) are selected.
+		var allEmptyColorConditionTokens = allTokensWithPossibleColorCondition.Where(a => a.twoBranchToken != null && a.twoBranchToken.ConditionType == ConditionType.None);
 		var allTokensMissingColorCondition = allEmptyColorConditionTokens.Select(a => a.twoBranchToken);
 
 		// When any colour-condition token is found, the colour picker is opened instead of

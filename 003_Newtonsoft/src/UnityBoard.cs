@@ -32,32 +32,32 @@ public static class UnityBoard
         {
             for (var x = 0; x < width; x++)
             {
-                CreateTile<Tile>(board, y, x, TileType.Regular);
+                CreateTile<Tile>(board, y, x, TileType.WhiteTile);
             }
         }
 
         //Make the border
         for (var y = -1; y < height + 1; y++)
         {
-            var edgeRightTile = CreateTile<EdgeTile>(board, y, -1, TileType.Edge);
+            var edgeRightTile = CreateTile<EdgeTile>(board, y, -1, TileType.EdgeTile);
             edgeRightTile.SetupEdgeTile();
         }
 
         for (var y = -1; y < height + 1; y++)
         {
-            var edgeLeftTile = CreateTile<EdgeTile>(board, y, width, TileType.Edge);
+            var edgeLeftTile = CreateTile<EdgeTile>(board, y, width, TileType.EdgeTile);
             edgeLeftTile.SetupEdgeTile();
         }
 
         for (var x = 0; x < width; x++)
         {
-            var edgeTopTile = CreateTile<EdgeTile>(board, -1, x, TileType.Edge);
+            var edgeTopTile = CreateTile<EdgeTile>(board, -1, x, TileType.EdgeTile);
             edgeTopTile.SetupEdgeTile();
         }
 
         for (var x = 0; x < width; x++)
         {
-            var edgeBottomTile = CreateTile<EdgeTile>(board, height, x, TileType.Edge);
+            var edgeBottomTile = CreateTile<EdgeTile>(board, height, x, TileType.EdgeTile);
             edgeBottomTile.SetupEdgeTile();
         }
 
@@ -269,8 +269,8 @@ public static class UnityBoard
 
     private static void RemoveObjectFromBoard(UnityBoardObject boardObject)
     {
-        // Spikes are never destroyed here and stay on their tile.
-        if (boardObject.Type == BoardObjectType.Spike)
+        // Death traps are never destroyed here and stay on their tile.
+        if (boardObject.Type == BoardObjectType.DeathTrap)
             return;
         Object.Destroy(boardObject.gameObject);
     }

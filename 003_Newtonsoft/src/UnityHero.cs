@@ -43,7 +43,7 @@ public class UnityHero : AMovableObject<BoxesHero>
     
     public override BoardObjectType Type
     {
-        get { return BoardObjectType.BoxesHero; }
+        get { return BoardObjectType.PlayerCharacter; }
     }
 
 	public override bool IsMovable

@@ -95,17 +95,17 @@ public class UnityLineOfSightEnemy : UnityEnemy<LineOfSightEnemy>
         Vision = GetComponentInChildren<LOSEnemyVision>();
         Vision.Setup(coveredTiles.Count, this);
 
-        // The model faces Down by default, so Down needs no rotation; Up turns 180 degrees and
-        // Right/Left turn 90 degrees each way.
+        // The model faces South by default, so South needs no rotation; North turns 180 degrees and
+        // East/West turn 90 degrees each way.
         switch (enemy.LookInDirection)
         {
-            case Direction.Up:
+            case Direction.North:
                 transform.Rotate(0, 180, 0);
                 break;
-            case Direction.Right:
+            case Direction.East:
                 transform.Rotate(0, 90f, 0);
                 break;
-            case Direction.Left:
+            case Direction.West:
                 transform.Rotate(0, -90, 0);
                 break;
         }
@@ -212,65 +212,65 @@ public class UnityLineOfSightEnemy : UnityEnemy<LineOfSightEnemy>
                                                                                              };
 
     /// <summary>
-    /// A push Up or Down takes the facing-relative clip straight from the facing, while Right/Left
+    /// A push North or South takes the facing-relative clip straight from the facing, while East/West
     /// pushes rotate it by a quarter turn.
     /// </summary>
     private AnimationType GetAnimationInfo(Direction pushedFormDirection, Direction FacingDirection)
     {
         switch (pushedFormDirection)
         {
-            case Direction.Down:
+            case Direction.South:
                 switch (FacingDirection)
                 {
-                    case Direction.Up:
+                    case Direction.North:
                         return AnimationType.MoveForward;
-                    case Direction.Down:
+                    case Direction.South:
                         return AnimationType.MoveBackward;
-                    case Direction.Right:
+                    case Direction.East:
                         return AnimationType.MoveRight;
-                    case Direction.Left:
+                    case Direction.West:
                         return AnimationType.MoveLeft;
                 }
 
                 break;
-            case Direction.Up:
+            case Direction.North:
                 switch (FacingDirection)
                 {
-                    case Direction.Up:
+                    case Direction.North:
                         return AnimationType.MoveForward;
-                    case Direction.Down:
+                    case Direction.South:
                         return AnimationType.MoveBackward;
-                    case Direction.Right:
+                    case Direction.East:
                         return AnimationType.MoveRight;
-                    case Direction.Left:
+                    case Direction.West:
                         return AnimationType.MoveLeft;
                 }
 
                 break;
-            case Direction.Right:
+            case Direction.East:
                 switch (FacingDirection)
                 {
-                    case Direction.Up:
+                    case Direction.North:
                         return AnimationType.MoveLeft;
-                    case Direction.Down:
+                    case Direction.South:
                         return AnimationType.MoveRight;
-                    case Direction.Right:
+                    case Direction.East:
                         return AnimationType.MoveForward;
-                    case Direction.Left:
+                    case Direction.West:
                         return AnimationType.MoveBackward;
                 }
 
                 break;
-            case Direction.Left:
+            case Direction.West:
                 switch (FacingDirection)
                 {
-                    case Direction.Up:
+                    case Direction.North:
                         return AnimationType.MoveRight;
-                    case Direction.Down:
+                    case Direction.South:
                         return AnimationType.MoveLeft;
-                    case Direction.Right:
+                    case Direction.East:
                         return AnimationType.MoveBackward;
-                    case Direction.Left:
+                    case Direction.West:
                         return AnimationType.MoveForward;
                 }
 

@@ -178,13 +178,13 @@ public class UnityStaticEnemy : UnityEnemy<StaticEnemy>
     {
         switch (direction)
         {
-            case Direction.Up:
+            case Direction.North:
                 return AnimationType.KickedForward;
-            case Direction.Down:
+            case Direction.South:
                 return AnimationType.KickedBackward;
-            case Direction.Right:
+            case Direction.East:
                 return AnimationType.KickedRight;
-            case Direction.Left:
+            case Direction.West:
                 return AnimationType.KickedLeft;
             default:
                 throw new ArgumentException("Direction was not defined.", "direction");

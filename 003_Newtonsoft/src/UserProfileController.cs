@@ -351,6 +351,12 @@ public partial class UserProfileController : UIBehaviour {
         AvatarSelectionScreen.SetBool("OnScreen", false);
     }
 
+    public void OpenEditNameScreen() {
+        EditNameScreen.SetBool("OnScreen", true);
+        // Undo is off while a name is typed; CloseEditNameScreen turns it back on.
+        Managers.InputManager.AllowUndo = false;
+    }
+
     public void CloseEditNameScreen(){
         EditNameScreen.SetBool("OnScreen",false);
         // For a new avatar the caller decides which screen comes next, so avatar selection is not

@@ -1,5 +1,5 @@
 using System;
-using Managers;
+using static Managers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -36,10 +36,10 @@ namespace Assets.Code {
             if (exitButtonObject != null) {
                 var exitButton = exitButtonObject.GetComponent<Button>();
                 exitButton.onClick.AddListener(() => {
-                    // In a level scene, Basic edition players below unlocked level 6 go to the
+                    // In a level scene, BoxIsland edition players below unlocked level 6 go to the
                     // main menu rather than the world map.
                     if (Application.loadedLevelName.Contains("LevelScene")) {
-                        if (GameEditionManager.ActiveEdition == GameEditionType.Basic && UserProfileManager.UnlockedLevel < 6) {
+                        if (GameEditionManager.ActiveEdition == GameEdition.BoxIsland && UserProfileManager.UnlockedLevel < 6) {
                             SceneController.LoadMainMenu();
                         }
                         else {

@@ -172,7 +172,7 @@ namespace BoxIsland.Manager
 			//Send to mail event API
 			if (AnalyticsSender.CustomAnalyticsEnabled) 
 			{
-				Managers.MailEventManager.GenerateEvent (APIEventType.LEVEL_COMPLETED, new LevelCompleteEventData () 
+				Managers.MailEventManager.GenerateEvent (APIEventType.LEVEL_COMPLETE, new LevelCompleteEventData () 
 				{
 					LevelNumber = _currentLevel, 
 					StarCount = numberOfStars,
@@ -303,7 +303,7 @@ namespace BoxIsland.Manager
 			if (!AnalyticsSender.CustomAnalyticsEnabled)
 				return;
 
-			Managers.MailEventManager.GenerateEvent (APIEventType.ACHIEVEMENT, new AchivementEventData () 
+			Managers.MailEventManager.GenerateEvent (APIEventType.ACHIVEMENT, new AchivementEventData () 
 			{
 				Achievement = type
 			});

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Radiant.Boxes.Action;
 using Radiant.Boxes.Parser;
-using Managers;
+using static Managers;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using SmartLocalization;
@@ -47,7 +47,7 @@ namespace Assets.Code.StressTest
 
             // Setup waits for asset bundles, because the level and profile data it edits come from
             // them.
-            FindObjectOfType<AssetBundleLoadingScreen>().OnComplete += SetupPerformanceProfileRun;
+            FindObjectOfType<LevelInfoFetcher>().OnComplete += SetupPerformanceProfileRun;
         }
 
 
@@ -78,11 +78,11 @@ namespace Assets.Code.StressTest
 
             Dictionary<ActionType, int> allowedActions = new Dictionary<ActionType, int>
             {
-                { ActionType.MoveForward, -1 },
-                { ActionType.TurnSomething, -1 },
-                { ActionType.Repeats, -1 },
-                { ActionType.Conditional, -1 },
-                { ActionType.GetBox, -1 },
+                { ActionType.Forward, -1 },
+                { ActionType.Left, -1 },
+                { ActionType.RepeatUntil, -1 },
+                { ActionType.If, -1 },
+                { ActionType.Right, -1 },
             };
 
             LevelInfo customLevelInfo = new LevelInfo(board, allowedActions, 2, 4, false, string.Empty, string.Empty);

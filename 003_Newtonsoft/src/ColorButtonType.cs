@@ -1,0 +1,7 @@
+public enum ColorButtonType
+{
+    Red,
+    Yellow,
+    Green,
+    Blue
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IAssetBundleAccessor
+{
+    GameObject LoadAsset<T>(T enumType);
+}

@@ -1,0 +1,8 @@
+public interface IGameEditionManager
+{
+    GameEdition ActiveEdition { get; }
+    int ActiveDifficulty { get; }
+    ILevelManager ActiveLevelManager { get; }
+    void ChangeActiveEdition(GameEdition edition, int difficulty);
+    void SetupManager(GameEditionManagerSetupInfo info);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IInteractableWorldObject
+{
+    void Interact(RaycastHit hit, float touchPressure);
+}
