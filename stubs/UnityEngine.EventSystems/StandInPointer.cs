@@ -28,6 +28,8 @@ namespace UnityEngine.EventSystems
             public bool dragging;
         }
 
+        private const float DragThreshold = 10f;
+        private const int Rest = 5;
         private static readonly Dictionary<int, Gesture> s_gestures = new Dictionary<int, Gesture>();
 
         #region Driving
@@ -79,7 +81,10 @@ namespace UnityEngine.EventSystems
         public static void Click(Vector2 point, int pointerId = 0) { Down(point, pointerId); Up(pointerId); }
         public static void Click(GameObject target, int pointerId = 0) { Down(target, pointerId); Up(pointerId); }
 
-        /// <summary>Presses at from, moves to to in equal steps and releases.</summary>
+        /// <summary>
+        /// Presses at from, crosses the drag threshold, moves to to in equal steps and rests there (Rest moves), a
+        /// frame a move, and releases, as a finger does.
+        /// </summary>
         public static void Drag(Vector2 from, Vector2 to, int steps = 4, int pointerId = 0)
         {
             Down(from, pointerId);
@@ -104,7 +109,7 @@ namespace UnityEngine.EventSystems
             if (field == null || !field.IsActive() || !field.interactable)
                 return;
             field.text = text;
-            field.onEndEdit.Invoke(field.text);
+            Logged(() => field.onEndEdit.Invoke(field.text));
         }
         #endregion
 
@@ -176,8 +181,12 @@ namespace UnityEngine.EventSystems
 
         private static void MoveAndRelease(Vector2 from, Vector2 to, int steps, int pointerId)
         {
-            for (int i = 1; i <= steps; i++)
-                Move(Vector2.Lerp(from, to, (float)i / steps), pointerId);
+            var start = Vector2.Lerp(from, to, Mathf.Min(1f, DragThreshold / ((Vector3)(to - from)).magnitude));
+            foreach (var point in new[] { start }.Concat(Enumerable.Range(1, steps + Rest).Select(i => Vector2.Lerp(start, to, (float)i / steps))))
+            {
+                Move(point, pointerId);
+                StandIn.Frame(1f / 30f);
+            }
             Up(pointerId);
         }
 
@@ -218,8 +227,15 @@ namespace UnityEngine.EventSystems
             foreach (Component c in go.GetComponents<Component>())
             {
                 if (c is T && IsLive(c))
-                    call((T)(object)c);
+                    Logged(() => call((T)(object)c));
             }
+        }
+
+        /// <summary>An exception in a handler is logged and the event goes on, as the event system does.</summary>
+        private static void Logged(Action call)
+        {
+            try { call(); }
+            catch (Exception e) { Debug.LogException(e); }
         }
         #endregion
     }

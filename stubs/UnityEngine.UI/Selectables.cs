@@ -107,10 +107,29 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    /// <summary>A press or a drag sets the value from the pointer's place along it: minValue at its left end.</summary>
+    public class Slider : Selectable, IDragHandler
     {
         public UnityEvent<float> onValueChanged { get; set; } = new UnityEvent<float>();
+        public float minValue { get; set; }
+        public float maxValue { get; set; } = 1f;
+        public bool wholeNumbers { get; set; }
         private float _value;
+
+        public override void OnPointerDown(PointerEventData eventData)
+        {
+            base.OnPointerDown(eventData);
+            OnDrag(eventData);
+        }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            RectTransform rect = transform as RectTransform;
+            if (!IsActive() || !interactable || rect == null)
+                return;
+            float v = minValue + (maxValue - minValue) * Mathf.Clamp01(rect.InverseTransformPoint(eventData.position).x / rect.rect.width + 0.5f);
+            value = wholeNumbers ? (float)System.Math.Round(v) : v;
+        }
 
         public float value
         {

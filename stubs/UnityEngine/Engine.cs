@@ -21,8 +21,10 @@ namespace UnityEngine
         static bool s_endPass;
         static readonly Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
 
+        /// <summary>Destroys every object as quitting does (OnDisable, OnDestroy), then drops all state.</summary>
         internal static void Reset()
         {
+            foreach (var g in Live().Where(g => g.transform.parent == null)) DestroyNow(g);
             foreach (var g in s_objects) { g._destroyed = true; g._components.ForEach(c => c._destroyed = true); }
             s_objects = new List<GameObject>(); s_starts = new List<Component>(); s_destroys = new List<(Object, float)>();
             s_coroutines = new List<Coroutine>(); s_defer = s_prefabBuild = 0; s_quit = false;

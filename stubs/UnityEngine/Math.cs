@@ -25,7 +25,8 @@ namespace UnityEngine
         public override string ToString() => $"({x:F1}, {y:F1})";
     }
 
-    [Serializable]
+    /// <summary>Json.NET writes and reads its fields (x, y, z) only.</summary>
+    [Serializable, Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public struct Vector3
     {
         public float x, y, z;

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's physics (Unity engine): Collider/BoxCollider boxes, Rigidbody as a marker, Ray, RaycastHit,
 // Physics.Raycast against collider boxes, and OnTriggerEnter/OnTriggerExit when a moved collider enters or leaves
-// another's box (one of the two a trigger, one with a Rigidbody, as Unity asks), checked once a frame after the updates.
+// another's box (one of the two a trigger, one with a Rigidbody, as Unity asks; sent to the collider's object and its
+// rigidbody's), checked once a frame after the updates.
 // No forces or gravity are simulated.
 using System;
 using System.Collections.Generic;
@@ -127,10 +128,13 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>To the collider's object and, if another, its rigidbody's object.</summary>
         static void Deliver(string msg, Collider to, Collider other)
         {
             if (!to || !other) return;
-            foreach (var c in to.gameObject.GetComponents<MonoBehaviour>()) if (!c._destroyed) Engine.Send(c, msg, other);
+            var body = to.GetComponentInParent<Rigidbody>();
+            foreach (var go in body != null && body.gameObject != to.gameObject ? new[] { to.gameObject, body.gameObject } : new[] { to.gameObject })
+                foreach (var c in go.GetComponents<MonoBehaviour>()) if (!c._destroyed) Engine.Send(c, msg, other);
         }
 
         internal static void Reset() { s_touching.Clear(); s_last.Clear(); }

@@ -42,7 +42,7 @@ namespace UnityEngine
         {
             var data = new Dictionary<string, string[]>();
             foreach (var kv in Values)
-                data[kv.Key] = new[] { kv.Value is int ? "int" : kv.Value is float ? "float" : "string", kv.Value is float f ? f.ToString("R", System.Globalization.CultureInfo.InvariantCulture) : kv.Value.ToString() };
+                data[kv.Key] = new[] { kv.Value is int ? "int" : kv.Value is float ? "float" : "string", kv.Value is float f ? f.ToString("R", System.Globalization.CultureInfo.InvariantCulture) : kv.Value?.ToString() };
             File.WriteAllText(s_file, JsonConvert.SerializeObject(data, Formatting.Indented));
         }
 
