@@ -74,5 +74,32 @@ namespace Host
             }
             throw new MissingMemberException(target.GetType().Name, member);
         }
+
+        /// <summary>A UI panel whose Animator shows it while the bool parameter is set (see AnimatorPanel).</summary>
+        public static Animator Panel(string name, Transform parent, string parameter = "OnScreen", float width = 1024, float height = 768)
+        {
+            var go = Ui(name, parent, 0, 0, width, height, typeof(CanvasGroup), typeof(Animator));
+            go.AddComponent<AnimatorPanel>().Parameter = parameter;
+            return go.GetComponent<Animator>();
+        }
+    }
+
+    /// <summary>
+    /// Stands in for an animator's show and hide clips: while its bool parameter is off, the panel is faded out
+    /// (alpha 0, no raycasts) but stays active, as a panel slid off screen does.
+    /// </summary>
+    public class AnimatorPanel : MonoBehaviour
+    {
+        public string Parameter = "OnScreen";
+
+        private void Awake() { LateUpdate(); }
+
+        private void LateUpdate()
+        {
+            var shown = GetComponent<Animator>().GetBool(Parameter);
+            var group = GetComponent<CanvasGroup>();
+            group.alpha = shown ? 1 : 0;
+            group.blocksRaycasts = shown;
+        }
     }
 }

@@ -76,7 +76,8 @@ namespace Host
                         var keys = words[1].Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray();
                         foreach (var key in keys) StandIn.Key(key, true);
                         StandIn.Frame(FrameTime);
-                        foreach (var key in keys) StandIn.Key(key, false);
+                        // Released last first, a frame apart, as fingers let go (Z before LeftControl).
+                        foreach (var key in keys.Reverse()) { StandIn.Key(key, false); StandIn.Frame(FrameTime); }
                         break;
                     case "wait":
                         StandIn.Run(Number(words[1]), FrameTime);
@@ -147,10 +148,21 @@ namespace Host
                 target = target.Substring(0, hash);
             }
             var found = UnityEngine.Object.FindObjectsOfType<Transform>()
-                .Where(t => t.gameObject.activeInHierarchy && ("/" + Path(t)).EndsWith("/" + target))
+                .Where(t => t.gameObject.activeInHierarchy && Visible(t) && ("/" + Path(t)).EndsWith("/" + target))
                 .Skip(index - 1).FirstOrDefault();
             if (found == null) throw new ArgumentException("nothing on screen is called " + target);
             return found.gameObject;
+        }
+
+        /// <summary>False under a faded-out CanvasGroup (alpha 0): not on screen.</summary>
+        private static bool Visible(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                var group = t.GetComponent<CanvasGroup>();
+                if (group != null && group.alpha <= 0) return false;
+            }
+            return true;
         }
 
         private static string Path(Transform t)
@@ -164,10 +176,12 @@ namespace Host
             _out.WriteLine("scene: " + Application.loadedLevelName);
             foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
             {
-                var state = State(t.gameObject);
+                var state = Visible(t) ? State(t.gameObject) : null;
                 if (state != null) _out.WriteLine("  " + Path(t) + state);
             }
-            if (GameController.HasInstance && GameController.GameBoard != null)
+            var editor = UnityEngine.Object.FindObjectOfType<LevelEditorController>();
+            if (editor != null) _out.WriteLine("board:\n" + editor.CurrentBoard);
+            else if (GameController.HasInstance && GameController.GameBoard != null)
                 _out.WriteLine("board:\n" + GameController.GameBoard);
         }
 
@@ -176,6 +190,9 @@ namespace Host
             var parts = go.GetComponents<Component>().Select(c =>
             {
                 if (c is Text) return "\"" + ((Text)c).text + "\"";
+                if (c is Image && ((Image)c).sprite != null) return "image " + ((Image)c).sprite.name;
+                if (c is AudioSource && ((AudioSource)c).loop && ((AudioSource)c).isPlaying && ((AudioSource)c).clip != null)
+                    return "music " + ((AudioSource)c).clip.name + (((AudioSource)c).mute ? " (muted)" : "");
                 if (c is InputField) return "field \"" + ((InputField)c).text + "\"";
                 if (c is Toggle) return ((Toggle)c).isOn ? "[on]" : "[off]";
                 if (c is Slider) return "slider " + ((Slider)c).value;

@@ -105,7 +105,7 @@ public class CreditsRoll : MonoBehaviour
         iTween.ValueTo(gameObject, iTween.Hash(
             "from", 0.4f, "to", 0f, "time", FADE_TIME,
             "onupdate", "SetCreditsAlpha", "onupdatetarget", gameObject, "oncompletetarget", gameObject));
-        Managers.InputManager.RemoveUndo(Disable);
+        Managers.InputManager.RemoveUndo(FadeAway);
     }
 
     public void SetCreditsAlpha(float alpha)

@@ -76,6 +76,7 @@ public class SceneController : MonoBehaviour
             DontDestroyOnLoad(this);
             EventManager.AnalyticsSender.CustomAnalyticsEnabled = false;
             InputManager.Initialize();
+            UserProfileManager.LoadProfiles();
             Managers.LanguageManager.ChangeLanguage(LanguageConversion.GetLanguageCode(SettingsManager.Language));
             Screen.sleepTimeout = 300;
             Application.targetFrameRate = 30;

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using BoxIsland.Manager;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -20,9 +22,24 @@ namespace Game.Tests
         {
             var data = keepData ? StandIn.DataPath : null;
             StandIn.Reset();
+            RestartManagers();
             StandIn.DataPath = data ?? Directory.CreateTempSubdirectory("game-tests").FullName;
             Output.GetStringBuilder().Clear();
             Program.Start(scene);
+        }
+
+        /// <summary>The managers live for the process: each gets the fields of a new instance, as a new start of the game would.</summary>
+        private static void RestartManagers()
+        {
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            foreach (var field in typeof(Managers).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            {
+                var manager = field.GetValue(null);
+                var fresh = Activator.CreateInstance(manager.GetType(), true);
+                for (var type = manager.GetType(); type != null; type = type.BaseType)
+                    foreach (var f in type.GetFields(all)) f.SetValue(manager, f.GetValue(fresh));
+            }
+            typeof(UndoManager).GetField("_inputListener", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
 
         /// <summary>Runs typed commands, one a line, and returns what they printed.</summary>

@@ -481,7 +481,10 @@ namespace BoxIsland.Manager
         /// </summary>
         public void ResetPlayerProgression()
         {
-            this.CreateProfile(this._activeUserProfile.Avatar, this._activeUserProfile.Name);
+            var profile = this._activeUserProfile;
+            // Dropped first, so that activating the new profile does not save the old one over it.
+            this._activeUserProfile = null;
+            this.CreateProfile(profile.Avatar, profile.Name);
         }
 
         public int GetStarsForLevel(int levelNumber)
