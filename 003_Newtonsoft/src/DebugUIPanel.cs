@@ -38,7 +38,8 @@ public class DebugUIPanel : UIBehaviour
         UIController.OnStartToken.AllowInteractionRecursive(AToken.NotAllowInteractionFunc);
 
         //move debug arrow to correct position
-        _debugPointer.position = new Vector3(_debugPointer.transform.position.x, UIController.OnStartToken.DefaultPlacement.TokenInPlacement.rectTransform.position.y);
+        if (UIController.OnStartToken.HasTokenAttached)
+            _debugPointer.position = new Vector3(_debugPointer.transform.position.x, UIController.OnStartToken.DefaultPlacement.TokenInPlacement.rectTransform.position.y);
     }
 
     void SimulationController_OnSimulatoionStep(AToken newCurrentToken)

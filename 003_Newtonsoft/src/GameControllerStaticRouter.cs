@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Instance methods that forward to static controllers, so UI events can call them.
@@ -8,6 +9,11 @@ public class GameControllerStaticRouter : MonoBehaviour
     public void StartSimulation()
     {
         UIController.PlayButtonPressed();
+    }
+
+    public void StartSimulationWithCode(InputField textfield)
+    {
+        GameController.StartSimulationWithCode(textfield);
     }
 
     public void StopSimulation()

@@ -113,7 +113,7 @@ public class SimulationController : MonoBehaviour
             if(_executionSteps.Count > _stepIndex)
             {
                 var action = _executionSteps[_stepIndex++].Action;
-                if(action is MoveAction == false)
+                if(action is MoveAction == false && _tree.ActionToTokenMap.ContainsKey(action))
                 {
                     _currentToken = _tree.ActionToTokenMap[action];
                     CallOnStimulationStepToken();
