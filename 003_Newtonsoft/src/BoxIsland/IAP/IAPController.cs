@@ -341,6 +341,7 @@ namespace BoxIsland.IAP
 			if (tier > current)
 			{
 				Managers.SettingsManager.UnlockedTier = tier;
+				Managers.SettingsManager.ShouldPlayIAPGateAnimation = true;
 			}
 		}
 
