@@ -110,6 +110,11 @@ public class LevelEditorController : MonoBehaviour
     void Start()
     {
         IsInLevelEditor = true;
+        // The editor is opened on its own, without the download that sets up the board assets.
+        if (PrefabRegistry.BoardAssets == null)
+        {
+            PrefabRegistry.BoardAssets = new BoardAssetsResourceLoader();
+        }
         _toggleGroup = gameObject.AddComponent<ToggleGroup>();
         _sizePicker = FindObjectOfType<LevelEditorBoardSziePicker>();
         _workingBoardSavePath = Application.persistentDataPath + "/LevelEditor/WorkingBoard.json";
@@ -367,7 +372,13 @@ public class LevelEditorController : MonoBehaviour
         {
             Destroy(heroTrail.gameObject);
         }
-        // Create the visuals again
+        // Create the visuals again, on a new board: UnityBoard keeps using a board it finds,
+        // whatever its size.
+        GameObject oldBoard = GameObject.FindGameObjectWithTag("Board");
+        if (oldBoard != null)
+        {
+            DestroyImmediate(oldBoard);
+        }
         GameObject rootGameObject = UnityBoard.MapOntoUnityBoard(state);
         MoveBoardToCenter(rootGameObject, state.BoardHeight, state.BoardWidth);
     }
@@ -397,11 +408,26 @@ public class LevelEditorController : MonoBehaviour
 
     public void SaveSession()
     {
+        var session = new LevelEditorSessionInfo
+        {
+            BoardHistory = _boardHistory.Select(i => new SavedGameBoard(i)).ToArray(),
+            OperationHistory = _operationHistory.ToArray(),
+            CameraPosition = Camera.main.transform.position
+        };
+        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(_workingBoardSavePath));
+        System.IO.File.WriteAllText(_workingBoardSavePath, Newtonsoft.Json.JsonConvert.SerializeObject(session));
     }
 
+    /// <summary>
+    /// Null when no session was saved.
+    /// </summary>
     public LevelEditorSessionInfo LoadBoardFromLastSession()
     {
-        return null;
+        if (!System.IO.File.Exists(_workingBoardSavePath))
+        {
+            return null;
+        }
+        return Newtonsoft.Json.JsonConvert.DeserializeObject<LevelEditorSessionInfo>(System.IO.File.ReadAllText(_workingBoardSavePath));
     }
 
     #endregion

@@ -53,6 +53,9 @@ namespace Assets.Code.StressTest
 
         private void SetupPerformanceProfileRun()
         {
+            // The levels below are those of the BoxIsland edition, which no menu choice has made
+            // active here.
+            GameEditionManager.ChangeActiveEdition(GameEdition.BoxIsland, 0);
             // Reset user profile.
             UserProfileManager.DeleteProfile(AvatarType.Green);
             UserProfileManager.CreateProfile(AvatarType.Green, "Stres Test");
