@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Radiant.Boxes.Action;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -24,7 +23,8 @@ namespace Host
         /// <summary>
         /// The island map. On the path to the first level of each later environment: at the forest and the volcano a
         /// story end and the next tier's gate, at the last environment tier 3's gate too, elsewhere a star gate needing
-        /// a star for each level before it. Story points before the first levels that offer repeat and if tokens.
+        /// a star for each level before it. Story points at the first levels of the waterfall and the light forest, where
+        /// repeat and if tokens come in (or the next level, if taken).
         /// </summary>
         static void BuildWorldMap()
         {
@@ -57,7 +57,7 @@ namespace Host
             }
             foreach (var story in new[] { StoryPart.Repeat, StoryPart.Conditional })
             {
-                var level = FirstLevelWith(levels, story == StoryPart.Repeat ? new[] { ActionType.RepeatTimes, ActionType.RepeatUntil } : new[] { ActionType.If });
+                var level = levels.LevelEnvironments.First(e => e.Environment == (story == StoryPart.Repeat ? EnvironmentType.OasisWaterfall : EnvironmentType.ForestLight)).StartLevel;
                 while (stories.ContainsKey(level)) level++;
                 if (level > 1 && level <= buttons.Length) stories[level] = story;
             }
@@ -158,13 +158,6 @@ namespace Host
         static Sprite[] Sprites(string state)
         {
             return Enumerable.Range(0, 4).Select(n => new Sprite { name = state + ", " + n + " stars" }).ToArray();
-        }
-
-        /// <summary>The first level whose toolbox offers one of the tokens, or 0.</summary>
-        static int FirstLevelWith(ILevelManager levels, params ActionType[] tokens)
-        {
-            var index = Array.FindIndex(levels.LevelInfos, info => info.ToolBoxSetup != null && info.ToolBoxSetup.Any(t => tokens.Contains(t.Key) && t.Value != 0));
-            return index + 1;
         }
 
         /// <summary>A waypoint of the given kind halfway along the path to the level, named after it, with a hidden glow.</summary>

@@ -337,6 +337,8 @@ namespace Game.Tests
                         Assert.True(tree.IsCorrectSolution(level.GetGameBoard()), level.Name);
                         Assert.Equal(tree.Size, level.OptimalTokenCount);
                         Assert.True(tree.Perform(level.GetGameBoard()).All(step => level.ToolBoxSetup.Any(t => t.Key == step.Action.Type)), level.Name);
+                        Assert.Equal(level.GetGameBoard().StarsLocations.Count, tree.Perform(level.GetGameBoard()).Last().GameBoard.CollectedStars);
+                        Assert.DoesNotContain(level.ToolBoxSetup, t => t.Key == Radiant.Boxes.Action.ActionType.RepeatTimes);
                     }
                 }
         }

@@ -169,7 +169,7 @@ namespace Game.Tests
                 "Forest Light | BEGIN", "Forest Light | END", "Volcano | BEGIN", "Volcano | END", "END OF PROFILE" }, sections);
             var profile = Managers.UserProfileManager;
             Assert.Equal("Stres Test", profile.ProfileNames[AvatarType.Green]);
-            Assert.True(profile.GetStarsForLevel(10) > 0 && profile.GetStarsForLevel(14) > 0);
+            Assert.True(profile.GetStarsForLevel(3) > 0 && profile.GetStarsForLevel(10) > 0 && profile.GetStarsForLevel(14) > 0);
             Assert.Empty(StandIn.Exceptions);
         }
 

@@ -148,7 +148,7 @@ namespace Game.Tests
             Progress.SelectedLevel = 3;
             Assert.Contains("Level3 image selected, 0 stars", LoadWorldMap("show"));
             Assert.Equal("HourOfCodeWorldMap", Application.loadedLevelName);
-            var shown = World.Do("click PlayButton", "wait 5", "type CodeField RepeatTimes(2){Forward}Right", "wait 8", "click ContinueButton", "wait 3", "click NextButton", "wait 6", "show");
+            var shown = World.Do("click PlayButton", "wait 5", "type CodeField Forward", "wait 8", "click ContinueButton", "wait 3", "click NextButton", "wait 6", "show");
             Assert.Contains("Level3 image selected, 1 stars", shown);
             Assert.Contains("CertificateWindow/CertificateButton", shown);
             var console = Console.Out;
