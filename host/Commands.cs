@@ -182,7 +182,10 @@ namespace Host
             var editor = UnityEngine.Object.FindObjectOfType<LevelEditorController>();
             if (editor != null) _out.WriteLine("board:\n" + editor.CurrentBoard);
             else if (GameController.HasInstance && GameController.GameBoard != null)
-                _out.WriteLine("board:\n" + GameController.GameBoard);
+            {
+                var simulation = UnityEngine.Object.FindObjectOfType<SimulationController>();
+                _out.WriteLine("board:\n" + (simulation != null && simulation.IsSimulating ? SimulationController.CurrentGameBoard : GameController.GameBoard));
+            }
         }
 
         private static string State(GameObject go)
