@@ -170,7 +170,7 @@ namespace Host
             return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
         }
 
-        /// <summary>Prints the scene, the active objects that show text or take input, and the board when one is loaded.</summary>
+        /// <summary>Prints the scene, the active objects that show text or take input (and splashes), and the board and camera when one is loaded.</summary>
         private void Show()
         {
             _out.WriteLine("scene: " + Application.loadedLevelName);
@@ -180,12 +180,20 @@ namespace Host
                 if (state != null) _out.WriteLine("  " + Path(t) + state);
             }
             var editor = UnityEngine.Object.FindObjectOfType<LevelEditorController>();
-            if (editor != null) _out.WriteLine("board:\n" + editor.CurrentBoard);
+            if (editor != null) _out.WriteLine("board:\n" + Board(editor.CurrentBoard));
             else if (GameController.HasInstance && GameController.GameBoard != null)
             {
                 var simulation = UnityEngine.Object.FindObjectOfType<SimulationController>();
-                _out.WriteLine("board:\n" + (simulation != null && simulation.IsSimulating ? SimulationController.CurrentGameBoard : GameController.GameBoard));
+                _out.WriteLine("board:\n" + Board(simulation != null && simulation.IsSimulating ? SimulationController.CurrentGameBoard : GameController.GameBoard));
+                if (Camera.main != null) _out.WriteLine("camera at " + Camera.main.transform.position);
             }
+        }
+
+        /// <summary>The board as the game prints it, then its line-of-sight enemies, which that print leaves out.</summary>
+        private static string Board(Radiant.Boxes.BoxesGameBoard board)
+        {
+            return board + string.Concat(board.BoardObjects.Select(o => o.Value is Radiant.Boxes.LineOfSightEnemy e
+                ? "line-of-sight enemy at " + o.Key + " looking " + e.LookInDirection + " " + e.VisionLength + " tiles\n" : ""));
         }
 
         private static string State(GameObject go)
@@ -196,11 +204,11 @@ namespace Host
                 if (c is Image && ((Image)c).sprite != null) return "image " + ((Image)c).sprite.name;
                 if (c is AudioSource && ((AudioSource)c).loop && ((AudioSource)c).isPlaying && ((AudioSource)c).clip != null)
                     return "music " + ((AudioSource)c).clip.name + (((AudioSource)c).mute ? " (muted)" : "");
-                if (c is InputField) return "field \"" + ((InputField)c).text + "\"";
+                if (c is InputField) return "field \"" + ((InputField)c).text + "\"" + (go.GetComponent<Image>() != null && go.GetComponent<Image>().color == Color.red ? " (red)" : "");
                 if (c is Toggle) return ((Toggle)c).isOn ? "[on]" : "[off]";
                 if (c is Slider) return "slider " + ((Slider)c).value;
                 if (c is Selectable) return ((Selectable)c).interactable ? "[button]" : "[button, off]";
-                if (c is IPointerClickHandler || c is IPointerDownHandler || c is IBeginDragHandler) return "[" + c.GetType().Name + "]";
+                if (c is IPointerClickHandler || c is IPointerDownHandler || c is IBeginDragHandler || c is ParticleAutoDestruct) return "[" + c.GetType().Name + "]";
                 return null;
             }).Where(p => p != null).ToArray();
             return parts.Length == 0 ? null : " " + string.Join(" ", parts);

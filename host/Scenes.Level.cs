@@ -195,6 +195,7 @@ namespace Host
         static RectTransform Hand(string name, Transform parent, out RectTransform finger)
         {
             var hand = Build.Ui(name, parent, 0, 0, 60, 60, typeof(Image));
+            hand.GetComponent<Image>().sprite = new Sprite { name = "Hand" };
             finger = (RectTransform)Build.Ui("Finger", hand.transform, 0, 20, 20, 40, typeof(Image)).transform;
             hand.SetActive(false);
             return (RectTransform)hand.transform;

@@ -259,7 +259,7 @@ public abstract class AToken : UIBehaviour, IPointerClickHandler, IPointerDownHa
 
             if(child.TokenType == ActionType.If || child.TokenType == ActionType.RepeatUntil)
             {
-                // If and WhileLoop tokens are cast to TwoBranchToken to add their inner branch
+                // If and RepeatUntil tokens are cast to TwoBranchToken to add their inner branch
                 // height. Any other class with those types would throw here.
                 totalHeight += ((TwoBranchToken)child).InsideBranchPlacement.LayoutElement.preferredHeight;
             }

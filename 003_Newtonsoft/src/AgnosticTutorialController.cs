@@ -137,7 +137,9 @@ public class AgnosticTutorialController : MonoBehaviour, IPointerClickHandler, I
         Overlay.SetActive(true);
 
         // Every attach or detach on the start token rebuilds the hint. The handlers are removed
-        // again in Disable and OnDestroy.
+        // first, so a reset's repeated Setup subscribes once, and again in Disable and OnDestroy.
+        OnStartToken.OnAttached -= StartDifference;
+        OnStartToken.OnDetached -= StartDifference;
         OnStartToken.OnAttached += StartDifference;
         OnStartToken.OnDetached += StartDifference;
     }

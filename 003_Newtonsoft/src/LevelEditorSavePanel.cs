@@ -184,6 +184,7 @@ public class LevelEditorSavePanel : MonoBehaviour
         // Solution stays empty unless the input parses and reaches victory, so a rejected solution
         // is never saved.
         Solution = string.Empty;
+        UpdateJsonOuptput();
 
         if (input == string.Empty)
         {
@@ -220,6 +221,7 @@ public class LevelEditorSavePanel : MonoBehaviour
     public void OnChangePreAssembled(string input)
     {
         PreAssembled = string.Empty;
+        UpdateJsonOuptput();
 
         if (input == string.Empty)
         {

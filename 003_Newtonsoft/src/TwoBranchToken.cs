@@ -28,7 +28,7 @@ public class TwoBranchToken : AToken, IConditionalToken
     {
         get
         {
-            // Any type other than IfCondition gets the repeat colour.
+            // Any type other than If gets the repeat colour.
             return TokenType == ActionType.If ? IfTokenDesaturatedColor : RepeatTokenDesaturatedColor;
         }
     }
@@ -239,7 +239,7 @@ public class TwoBranchToken : AToken, IConditionalToken
     public override void Setup(ActionType type, TokenInteractionType interactionType)
     {
         base.Setup(type, interactionType);
-        // For example, IfCondition gives the key "TokenIfConditionText".
+        // For example, If gives the key "TokenIfText".
         var tokenText = "Token" + type + "Text";
         GetComponentInChildren<Text>().text = Managers.LanguageManager.GetTextValue(tokenText);
         // Only "if" tokens swap icon, text shadow and backgrounds. Repeat tokens keep the prefab's

@@ -234,13 +234,13 @@ namespace UnityEngine
             else if (y is Coroutine c && !c._done) c._waiter = co;
         }
 
-        /// <summary>null and other values wait a frame; WaitForEndOfFrame waits for the end pass; the rest until done.</summary>
+        /// <summary>null and other values wait a frame; WaitForEndOfFrame waits for the end pass; WaitForSeconds until its time (within 1e-4 s, as Run counts); the rest until done.</summary>
         static bool Ready(Coroutine co)
         {
             switch (co._wait)
             {
                 case WaitForEndOfFrame _: return s_endPass && (co._frame < Time.frameCount || !co._inEndPass);
-                case WaitForSeconds _: return !s_endPass && Time.time >= co._until && co._frame < Time.frameCount;
+                case WaitForSeconds _: return !s_endPass && Time.time >= co._until - 1e-4f && co._frame < Time.frameCount;
                 case Coroutine c: return !s_endPass && c._done;
                 case AsyncOperation op: return !s_endPass && op.isDone;
                 default: return !s_endPass && co._frame < Time.frameCount;

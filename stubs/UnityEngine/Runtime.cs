@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Time, Debug, Application, Screen, Resolution, Handheld, UnityException, Caching and
-// StaticBatchingUtility (Unity engine): simulated time, console logging, paths and platform answers; Quit ends the frame
-// loop, OpenURL and movies print what they get; the cache is always ready and batching does nothing.
+// StaticBatchingUtility (Unity engine): simulated time, console logging, paths and platform answers (the system
+// language is the OS's); Quit ends the frame loop, OpenURL and movies print what they get; the cache is always ready
+// and batching does nothing.
 using System;
 using System.IO;
 
@@ -33,7 +34,7 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
-        public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
+        public static SystemLanguage systemLanguage { get; internal set; } = Enum.TryParse(System.Globalization.CultureInfo.CurrentUICulture.EnglishName.Split(' ')[0], out SystemLanguage os) ? os : SystemLanguage.English;
         public static bool isEditor { get; internal set; }
         public static int targetFrameRate { get; set; } = -1;
         public static string loadedLevelName => SceneManagement.SceneManager.s_active;

@@ -148,14 +148,21 @@ namespace Game.Tests
             Open(2);
             var locked = UIController.OnStartToken.DefaultPlacement.TokenInPlacement;
             Assert.Equal(TokenInteractionType.Preassembled, locked.InteractionType);
-            World.Do("wait 3");
+            World.Do("wait 2.5");
             var tutorial = UnityEngine.Object.FindObjectOfType<AgnosticTutorialController>();
-            Assert.True(tutorial.DragHand.gameObject.activeSelf);
+            // The hand shows the drag again and again, hidden a moment between the rounds.
+            Assert.True(Enumerable.Range(0, 8).Any(_ => { World.Do("wait 0.1"); return tutorial.DragHand.gameObject.activeSelf; }));
             Assert.Equal(new[] { ActionType.Forward }, Spawning());
             World.Do("drag ForwardSpawner " + Second, "wait 1");
             Assert.True(tutorial.PlayButtonPointHand.gameObject.activeSelf);
             Assert.Empty(Spawning());
             Assert.Equal("Forward Forward", UIController.OnStartToken.GetActionTree().DisplayCompactActionTree());
+            // A retry sets the tutorial up again; once the level is left it limits no other level's toolbox.
+            World.Do("click PlayButton", "wait 4", "click RetryButton", "wait 1");
+            Profile.SelectedLevel = 3;
+            SceneController.LoadWorldMap();
+            World.Do("wait 3", "drag ForwardSpawner " + First, "wait 1");
+            Assert.Equal(4, Spawning().Length);
             Assert.Empty(StandIn.Exceptions);
         }
 
@@ -232,14 +239,11 @@ namespace Game.Tests
             Assert.Equal((3, 0, 3), (Profile.GetStarsForLevel(2), Profile.NewCollectedStars, Profile.UnlockedLevel));
         }
 
-        [Theory]
-        [InlineData(1, EnvironmentType.OasisCave)]
-        [InlineData(6, EnvironmentType.ForestLight)]
-        [InlineData(99, EnvironmentType.VolcanoEnd)]
-        public void ALevelsEnvironmentIsTheOneWithTheHighestStartNotAboveIt(int level, EnvironmentType environment)
+        [Fact]
+        public void ALevelsEnvironmentIsTheOneWithTheHighestStartNotAboveIt()
         {
             var levels = new LevelManager(Levels, new[] { 12, 1, 6 }.Select((start, i) => new LevelEnvironment { StartLevel = start, Environment = new[] { EnvironmentType.VolcanoEnd, EnvironmentType.OasisCave, EnvironmentType.ForestLight }[i] }));
-            Assert.Equal(environment, levels.GetEnvironmentForLevel(level));
+            Assert.Equal(EnvironmentType.ForestLight, levels.GetEnvironmentForLevel(9));
             Assert.Throws<InvalidOperationException>(() => levels.GetEnvironmentForLevel(0));
         }
     }

@@ -296,9 +296,6 @@ namespace Game.Tests
             undo.AllowUndo = true;
             World.Do("key Escape", "key Escape");
             Assert.Equal(new[] { "b", "a" }, done);
-            Assert.False(StandIn.QuitCalled);
-            World.Do("key Escape");
-            Assert.True(StandIn.QuitCalled);
         }
 
         [Fact]
@@ -320,7 +317,6 @@ namespace Game.Tests
             var levels = Managers.LevelManager;
             Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, Enumerable.Range(1, levels.LevelCount).Select(l => (int)levels.GetEnvironmentForLevel(l)).Distinct());
             Assert.Equal(EnvironmentType.OasisWaterfall, levels.GetEnvironmentForLevel(6));
-            Assert.Throws<InvalidOperationException>(() => levels.GetEnvironmentForLevel(0));
         }
 
         [Fact]

@@ -126,11 +126,8 @@ namespace Game.Tests
         public void EmailSubscriptionShowsEachAnswerAndRemembersANewAddress()
         {
             Start();
-            var canvas = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("IAPCanvasPrefab"));
-            StandIn.Run(0.2f);
-            canvas.GetComponentInChildren<IAPOverlay>().ShowPurchasedAndEmailCollection();
-            StandIn.Run(0.2f);
-            var window = canvas.GetComponentInChildren<EmailWindow>();
+            World.Do("click Settings", "click ParentsButton", "hold ParentalLockButton 2.6", "click SubscribeButton");
+            var window = Commands.Find("EmailWindow").GetComponent<EmailWindow>();
             Func<string, Text> answer = address =>
             {
                 World.Do("type EmailInput " + address, "click RegisterButton", "wait 2.5");

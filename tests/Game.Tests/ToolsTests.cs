@@ -128,10 +128,11 @@ namespace Game.Tests
         public void ASolutionIsKeptOnlyIfItTakesEveryStarToVictory(string solution, string warning)
         {
             HeroAndStars((2, 2));
-            World.Do("click SaveButton", "type Solution " + solution);
+            World.Do("click SaveButton", "type Solution Forward Forward Right", "type Solution " + solution);
             var panel = Editor.SavePanel;
             Assert.Equal(warning, panel.SolutionWarningText.text);
             Assert.Equal(warning == "" ? solution : "", panel.Solution);
+            Assert.Contains("\"Solution\":</color> <color=\"brown\">\"" + panel.Solution + "\"", panel.OutputJsonContent.text);
         }
 
         [Fact]

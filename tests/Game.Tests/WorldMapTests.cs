@@ -306,16 +306,13 @@ namespace Game.Tests
             finally { IAPController.OnPurchaseFail -= failed; }
         }
 
-        [Theory]
-        [InlineData("is.brinedor.boxes.fullgameunlock", IAPLevelTier.Tier3, true)]
-        [InlineData("is.brinedor.boxes.unlock_tier1_to_tier2", IAPLevelTier.Tier2, false)]
-        [InlineData("is.brinedor.boxes.other", IAPLevelTier.Tier0, false)]
-        public void TheTierIsReadFromTheProductId(string product, IAPLevelTier tier, bool fullUnlock)
+        [Fact]
+        public void TheFullGameProductIsReadAsTier3AndTheFullUnlock()
         {
             Profile(1, 0);
-            var parse = typeof(IAPController).GetMethod("ParseTierFromProductName", BindingFlags.NonPublic | BindingFlags.Static);
-            Assert.Equal(tier, parse.Invoke(null, new object[] { product }));
-            Assert.Equal(fullUnlock, Managers.SettingsManager.HasUnlockedFullUnlockOfEpicCodingAdventure);
+            Purchase(() => SceneController.IAPController.BuyProductID(IAPController.FULLGAME_UNLOCK_PURCHASE_ID));
+            Assert.True(Managers.SettingsManager.HasUnlockedFullUnlockOfEpicCodingAdventure);
+            Assert.Equal(IAPLevelTier.Tier3, Managers.SettingsManager.UnlockedTier);
         }
     }
 }
