@@ -57,7 +57,7 @@ namespace UnityEngine
         public static void Reset()
         {
             Engine.Reset(); SceneManager.Reset(); Resources.s_builders.Clear(); Resources.s_built.Clear();
-            Time.Reset(); Input.Reset(); Physics.Reset(); PlayerPrefs.Reset();
+            Time.Reset(); Input.Reset(); Physics.Reset(); PlayerPrefs.Reset(); Analytics.Analytics.Events.Clear();
             DataPath = null; Hosts.Clear(); Exceptions.Clear();
             SetScreen(1024, 768, 160); SetPlatform(RuntimePlatform.LinuxPlayer); SetLanguage(SystemLanguage.English);
         }

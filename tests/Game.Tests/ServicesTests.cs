@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using BoxIsland.MailEventAPI;
 using Host;
 using Servers;
@@ -28,10 +27,6 @@ namespace Game.Tests
         {
             World.Start("Empty", keepData);
             if (online) { StandIn.Hosts["events.example"] = _mail.Url; StandIn.Hosts["assets.example"] = _files.Url; }
-            // Process-wide flags that a world left in mid-load or mid-flush keeps set.
-            typeof(SceneController).GetField("IsFlushingEvents", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            typeof(DownloadController).GetField("_environmentLoadingInProgress", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            Analytics.Events.Clear();
             StandIn.LoadScene(Program.FirstScene);
             StandIn.Run(3, Commands.FrameTime);
         }

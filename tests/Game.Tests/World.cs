@@ -40,6 +40,9 @@ namespace Game.Tests
                     foreach (var f in type.GetFields(all)) f.SetValue(manager, f.GetValue(fresh));
             }
             typeof(UndoManager).GetField("_inputListener", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            // Process-wide flags that a world left in mid-load or mid-flush keeps set.
+            typeof(SceneController).GetField("IsFlushingEvents", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            typeof(DownloadController).GetField("_environmentLoadingInProgress", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         }
 
         /// <summary>Runs typed commands, one a line, and returns what they printed.</summary>
