@@ -39,11 +39,8 @@ namespace Host
             StandIn.Scene("Empty", () => { });
             StandIn.Scene(Program.FirstScene, () =>
             {
-                var canvas = Build.Canvas("LoadingCanvas").transform;
-                var progress = Build.Text("Progress", canvas, "0%");
-                var fetcher = Build.Object("LevelInfoFetcher", null, typeof(LevelInfoFetcher)).GetComponent<LevelInfoFetcher>();
-                fetcher.OnProgressChanged += value => progress.text = (int)(value * 100) + "%";
-                fetcher.OnComplete += SceneController.LoadMainMenu;
+                var progress = Build.Text("Progress", Build.Canvas("LoadingCanvas").transform, "0%");
+                Build.Object("LevelInfoFetcher", null, typeof(LevelInfoFetcher)).AddComponent<AssetBundleLoadingScreen>().ProgressText = progress;
             });
             StandIn.Scene("MainMenu", MainMenu);
             StandIn.Scene("Credits", () => Credits(Build.Canvas("CreditsCanvas").transform, null));

@@ -23,7 +23,7 @@ namespace Host
         /// <summary>
         /// The island map. On the path to the first level of each later environment: at the forest and the volcano a
         /// story end and the next tier's gate, at the last environment tier 3's gate too, elsewhere a star gate needing
-        /// a star for each level before it. Story points at the first levels of the waterfall and the light forest, where
+        /// two stars for each level before it. Story points at the first levels of the waterfall and the light forest, where
         /// repeat and if tokens come in (or the next level, if taken).
         /// </summary>
         static void BuildWorldMap()
@@ -47,7 +47,7 @@ namespace Host
                 if (type == EnvironmentType.ForestLight || type == EnvironmentType.VolcanoBeginning)
                     stories[level] = type == EnvironmentType.ForestLight ? StoryPart.OasisEnd : StoryPart.ForestEnd;
                 else
-                    waypoints[level].Add(StarGate(map.StarGatesContainer.transform, content, level, level - 1));
+                    waypoints[level].Add(StarGate(map.StarGatesContainer.transform, content, level, 2 * (level - 1)));
                 if (stories.ContainsKey(level) || type == EnvironmentType.VolcanoEnd)
                 {
                     var gate = Waypoint<IAPGateWaypoint>(content, content, level, "IAPGate" + level);

@@ -31,7 +31,11 @@ namespace Game.Tests
             World.Start("Empty");
             StandIn.SetLanguage(SystemLanguage.German);
             StandIn.LoadScene(Program.FirstScene);
+            var completed = 0;
+            UnityEngine.Object.FindObjectOfType<AssetBundleLoadingScreen>().OnComplete += () => completed++;
+            Assert.Contains("LoadingCanvas/Progress \"100%\"", World.Do("wait 0.2", "show"));
             var shown = World.Do("wait 1.5", "click BoxIslandButton", "show");
+            Assert.Equal(1, completed);
             Assert.Contains("scene: MainMenu", shown);
             Assert.Contains("SoundController music Menu", shown);
             Assert.Contains("ChooseButton/Text \"Wählen\"", shown);
@@ -56,7 +60,7 @@ namespace Game.Tests
 
             World.Do("click ChooseButton", "wait 1");
             Assert.Equal(GameEdition.HourOfCode, Managers.GameEditionManager.ActiveEdition);
-            Assert.Equal(3, Managers.LevelManager.LevelCount);
+            Assert.Equal(20, Managers.LevelManager.LevelCount);
             Assert.NotEqual("MainMenu", Application.loadedLevelName);
         }
 
@@ -306,7 +310,7 @@ namespace Game.Tests
             foreach (var difficulty in new[] { 0, 1, 2 })
             {
                 editions.ChangeActiveEdition(GameEdition.HourOfCode, difficulty);
-                Assert.Equal(3, Managers.LevelManager.LevelCount);
+                Assert.Equal(20, Managers.LevelManager.LevelCount);
                 Assert.Equal(EnvironmentType.HourOfCode, Managers.LevelManager.GetEnvironmentForLevel(3));
             }
             var hourOfCode = Managers.LevelManager;

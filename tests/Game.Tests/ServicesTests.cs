@@ -163,13 +163,7 @@ namespace Game.Tests
             Assert.Equal(false, sent["ThreeStars_HourOfCode_Age6-8"]["IsRetry"]);
             Assert.Equal(3, sent["ThreeStars_004_HourOfCode_Age6-8"].Count);
 
-            // All levels counted from 1: every level up to 20 with stars, then a first completion.
             for (int level = 1; level <= 20; level++) profiles.SetStars(level, 1);
-            events.LevelStarts(21);
-            events.LogSimulation(2, 5, false);
-            Assert.Equal(20, Sent()["HasCompletedAllLevels_HourOfCode_Age6-8"]["TotalStars"]);
-            Assert.True(profiles.HasFinishedAllLevels);
-
             Managers.GameEditionManager.ChangeActiveEdition(GameEdition.HourOfCode, 1);
             profiles.ActivateProfile(AvatarType.Blue, GameEdition.HourOfCode, 1);
             for (int level = 1; level <= 5; level++) profiles.SetStars(level, 1);

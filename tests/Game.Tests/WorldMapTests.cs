@@ -14,13 +14,13 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The world maps (levels 1-15 of the shipped data, a star each: star gates at 6, 11, 15, tier gates at 8, 12, 15), buying tiers, stories.</summary>
+    /// <summary>The world maps (levels 1-15 of the shipped data, two stars each: star gates at 6, 11, 15, tier gates at 8, 12, 15), buying tiers, stories.</summary>
     public class WorldMapTests
     {
         static IUserProfileManager Progress => Managers.UserProfileManager;
 
-        /// <summary>A started game with a new profile of the edition that has won the first levels (a star each) and seen the opening story and the map.</summary>
-        static void Profile(int unlocked, int won, GameEdition edition = GameEdition.BoxIsland, int age = 0)
+        /// <summary>A started game with a new profile of the edition that has won the first levels (two stars each) and seen the opening story and the map.</summary>
+        static void Profile(int unlocked, int won, GameEdition edition = GameEdition.BoxIsland, int age = 0, int stars = 2)
         {
             World.Start();
             World.Do("wait 2");
@@ -28,7 +28,7 @@ namespace Game.Tests
             Progress.CreateProfile(AvatarType.Green, "Ann");
             Progress.UnlockedLevel = unlocked;
             Progress.HasSeenStoryBeginning = Progress.HasSeenWorldMap = Progress.HasSeenRepeatStory = true;
-            for (int i = 1; i <= won; i++) Progress.SetStars(i, 1);
+            for (int i = 1; i <= won; i++) Progress.SetStars(i, stars);
             Progress.SelectedLevel = Math.Max(1, won);
         }
 
@@ -59,14 +59,14 @@ namespace Game.Tests
         {
             Profile(6, 5);
             var shown = LoadWorldMap("show");
-            Assert.Contains("Level5 image selected, 1 stars", shown);
-            Assert.Contains("Level3 image unlocked, 1 stars", shown);
+            Assert.Contains("Level5 image selected, 2 stars", shown);
+            Assert.Contains("Level3 image unlocked, 2 stars", shown);
             Assert.Contains("Level6 image unlocked, 0 stars", shown);
             Assert.Contains("Level7 image locked", shown);
 
             shown = World.Do("click Level7", "click Level2", "wait 1", "show");
-            Assert.Contains("Level2 image selected, 1 stars", shown);
-            Assert.Contains("Level5 image unlocked, 1 stars", shown);
+            Assert.Contains("Level2 image selected, 2 stars", shown);
+            Assert.Contains("Level5 image unlocked, 2 stars", shown);
             Assert.Equal(2, Progress.SelectedLevel);
             var anchor = Find<LevelButton>("Level2").CharacterAnchor;
             Assert.True((Find<RectTransform>("Hero").localPosition - anchor.localPosition - anchor.parent.localPosition).magnitude < 1);
@@ -82,13 +82,13 @@ namespace Game.Tests
             Profile(6, 5);
             Progress.NewCollectedStars = 3;
             SceneController.LoadWorldMap();
-            Assert.Contains("StarGate6/Stars \"2/5\"", World.Do("wait 1", "show"));
+            Assert.Contains("StarGate6/Stars \"7/10\"", World.Do("wait 1", "show"));
             Assert.Equal(5, Find<BoxIslandWorldMap>("WorldMap").MaxReachableLevel);
 
             var shown = World.Do("wait 3", "show");
             Assert.Contains("StarGate6/Shows \"open\"", shown);
-            Assert.Contains("StarGate6/Stars \"5/5\"", shown);
-            Assert.Contains("StarGate11/Stars \"5/10\"", shown);
+            Assert.Contains("StarGate6/Stars \"10/10\"", shown);
+            Assert.Contains("StarGate11/Stars \"10/20\"", shown);
             Assert.Equal(0, Progress.NewCollectedStars);
             Assert.Equal(6, Find<BoxIslandWorldMap>("WorldMap").MaxReachableLevel);
             Assert.Empty(StandIn.Exceptions);
@@ -144,13 +144,16 @@ namespace Game.Tests
         [Fact]
         public void TheHourOfCodeMapOpensTheCertificateAfterTheLastLevelAndTheFunnel()
         {
-            Profile(3, 2, GameEdition.HourOfCode, 1);
-            Progress.SelectedLevel = 3;
-            Assert.Contains("Level3 image selected, 0 stars", LoadWorldMap("show"));
+            Profile(20, 19, GameEdition.HourOfCode, 1);
+            Progress.SelectedLevel = 20;
+            Assert.Contains("Level20 image selected, 0 stars", LoadWorldMap("show"));
             Assert.Equal("HourOfCodeWorldMap", Application.loadedLevelName);
             var shown = World.Do("click PlayButton", "wait 5", "type CodeField Forward", "wait 8", "click ContinueButton", "wait 3", "click NextButton", "wait 6", "show");
-            Assert.Contains("Level3 image selected, 1 stars", shown);
+            Assert.Contains("Level20 image selected, 1 stars", shown);
             Assert.Contains("CertificateWindow/CertificateButton", shown);
+            // Winning the 20th level finishes them all: the event, once, with the stars of the 19 before it.
+            Assert.Equal(new object[] { 38 }, Analytics.Events.Where(e => e.Key == "HasCompletedAllLevels_HourOfCode_Age9-11").Select(e => e.Value["TotalStars"]));
+            Assert.True(Progress.HasFinishedAllLevels);
             var console = Console.Out;
             var opened = new System.IO.StringWriter();
             Console.SetOut(opened);
@@ -197,19 +200,21 @@ namespace Game.Tests
         [Fact]
         public void TheFurthestReachableLevelStopsBeforeTheFirstGateThatCannotBeCrossed()
         {
-            Profile(9, 8);
-            LoadWorldMap();
+            // Won with one star a level: the gate at 6 needs two for each level before it.
+            Profile(9, 8, stars: 1);
+            var shown = LoadWorldMap("show");
+            Assert.Contains("StarGate6/Shows \"closed\"", shown);
+            Assert.Contains("StarGate6/Stars \"8/10\"", shown);
             var map = Find<BoxIslandWorldMap>("WorldMap");
             Func<int> reachable = () => Managers.LevelManager.GetHighestReachableLevel(map.LevelButtons);
+            Assert.Equal(5, reachable());
+            Find<StarGateWayPoint>("StarGate6").SetStars(10);
             Assert.Equal(7, reachable());
             Progress.UnlockedLevel = 6;
             Assert.Equal(6, reachable());
-            Find<StarGateWayPoint>("StarGate6").SetStars(4);
-            Assert.Equal(5, reachable());
             Progress.UnlockedLevel = 4;
             Assert.Equal(4, reachable());
             Progress.UnlockedLevel = 9;
-            Find<StarGateWayPoint>("StarGate6").SetStars(5);
             Managers.SettingsManager.UnlockedTier = IAPLevelTier.Tier1;
             Progress.HasSeenOasisStoryEnd = true;
             Assert.Equal(8, reachable());

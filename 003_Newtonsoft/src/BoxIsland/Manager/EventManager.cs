@@ -222,8 +222,9 @@ namespace BoxIsland.Manager
 		}
 
 		/// <summary>
-		/// Checks levels 1 to 20 and stops at the first one without stars; the event is sent once,
-		/// because the profile flag is set afterwards.
+		/// Checks levels 1 to 19 and stops at the first one without stars; the 20th is the level being
+		/// completed, whose stars are stored after this call. The event is sent once, because the
+		/// profile flag is set afterwards.
 		/// </summary>
 		void HasFinishedAllLevels ()
 		{
@@ -231,7 +232,7 @@ namespace BoxIsland.Manager
 			{
 				var hasFinished = true;
 				int totalNumberOfStars = 0;
-				for (int i = 1; i <= 20; ++i)
+				for (int i = 1; i < 20; ++i)
 				{
 					var numberOfStars = Managers.UserProfileManager.GetStarsForLevel (i);
 					totalNumberOfStars += numberOfStars;

@@ -47,7 +47,7 @@ namespace Assets.Code.StressTest
 
             // Setup waits for asset bundles, because the level and profile data it edits come from
             // them.
-            FindObjectOfType<LevelInfoFetcher>().OnComplete += SetupPerformanceProfileRun;
+            FindObjectOfType<AssetBundleLoadingScreen>().OnComplete += SetupPerformanceProfileRun;
         }
 
 
