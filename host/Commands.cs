@@ -3,6 +3,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -24,6 +25,8 @@ namespace Host
   type TARGET TEXT         type into an input field and end the edit
   key KEY[+KEY]            press and release keys (Unity KeyCode names: Escape, LeftControl+Z)
   wait SECONDS             let simulated time pass
+  pause SECONDS            to the background, let the seconds pass on the clock, back
+  tilt Z                   the device's z acceleration, -1 to 1 (the level's camera tilts with it)
   show                     the scene, what is on screen with texts and states, and the board
   quit";
 
@@ -81,6 +84,14 @@ namespace Host
                         break;
                     case "wait":
                         StandIn.Run(Number(words[1]), FrameTime);
+                        break;
+                    case "pause":
+                        StandIn.ApplicationPause(true);
+                        Thread.Sleep(TimeSpan.FromSeconds(Number(words[1])));
+                        StandIn.ApplicationPause(false);
+                        break;
+                    case "tilt":
+                        StandIn.Acceleration(new Vector3(0, 0, Number(words[1])));
                         break;
                     case "show":
                         Show();
@@ -185,7 +196,7 @@ namespace Host
             {
                 var simulation = UnityEngine.Object.FindObjectOfType<SimulationController>();
                 _out.WriteLine("board:\n" + Board(simulation != null && simulation.IsSimulating ? SimulationController.CurrentGameBoard : GameController.GameBoard));
-                if (Camera.main != null) _out.WriteLine("camera at " + Camera.main.transform.position);
+                if (Camera.main != null) _out.WriteLine("camera at " + Camera.main.transform.position + ", turned " + Camera.main.transform.eulerAngles);
             }
         }
 

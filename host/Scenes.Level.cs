@@ -48,12 +48,12 @@ namespace Host
         static string Asset<T>(T value) => "BoardAssets/" + typeof(T).Name + "/" + value;
 
         #region Level scenes
-        /// <summary>The camera rig (high and low points for each environment) over the board, and the environment.</summary>
+        /// <summary>The camera rig (high and low points for each environment) over the board, its camera tilting with the device, and the environment.</summary>
         static void LevelScene(EnvironmentType type)
         {
             var rig = Build.Object("CameraController", null, typeof(CameraController));
             rig.tag = "CameraController";
-            var camera = Build.Object("Camera", rig.transform, typeof(Camera), typeof(AudioListener)).GetComponent<Camera>();
+            var camera = Build.Object("Camera", rig.transform, typeof(Camera), typeof(AudioListener), typeof(AccelerometerCamera)).GetComponent<Camera>();
             camera.tag = "MainCamera";
             rig.GetComponent<CameraController>().Camera = camera;
             foreach (var point in new[] { "HighPointEnvironentSettings", "LowPointEnvironentSettings" })
@@ -102,9 +102,10 @@ namespace Host
 
             var toolbox = Build.Ui("ToolBox", canvas, -452, -54, 120, 660, typeof(ToolBoxController), typeof(Animator));
             toolbox.tag = "ToolBoxManager";
+            var spawners = Build.Ui("Spawners", toolbox.transform, 0, 0, 120, 660, typeof(CanvasGroup), typeof(DebugFill));
             for (int i = 0; i < Spawners.Length; i++)
             {
-                var spawner = Build.Ui(Spawners[i] + "Spawner", toolbox.transform, 0, 290 - 60 * i, 100, 50, typeof(Image), typeof(Button), typeof(ATokenSpawner));
+                var spawner = Build.Ui(Spawners[i] + "Spawner", spawners.transform, 0, 290 - 60 * i, 100, 50, typeof(Image), typeof(Button), typeof(ATokenSpawner));
                 spawner.GetComponent<ATokenSpawner>().TokenType = Spawners[i];
                 Build.Text("CounterText", spawner.transform);
             }
@@ -441,6 +442,17 @@ namespace Host
         }
     }
 
+    /// <summary>Stands in for the toolbox's debug fill: while its animator's ShowDebugFill is on, the art covers the spawners, which can't be seen or pressed.</summary>
+    public class DebugFill : MonoBehaviour
+    {
+        private void LateUpdate()
+        {
+            var covered = GetComponentInParent<Animator>().GetBool("ShowDebugFill");
+            GetComponent<CanvasGroup>().alpha = covered ? 0 : 1;
+            GetComponent<CanvasGroup>().blocksRaycasts = !covered;
+        }
+    }
+
     /// <summary>
     /// Stands in for a clip with animation events: when the Animator on this object gets the trigger (with no trigger:
     /// is switched on), the events are sent by name to the object's behaviours, spread over the clip's length.
@@ -477,8 +489,9 @@ namespace Host
     }
 
     /// <summary>
-    /// Stands in for the hero's jump and push clips: on a move trigger the model is carried over the clip's time to
-    /// the tile the hero now belongs to; then the landing event plays and the idle state is entered, as the animator does.
+    /// Stands in for the hero's jump and push clips: on a move trigger the model is carried from the hero's body over the
+    /// clip's time to the tile the hero now belongs to, where the hero stays; then the landing event plays and the idle
+    /// state is entered, as the animator does.
     /// </summary>
     public class HeroClip : MonoBehaviour
     {
@@ -498,15 +511,20 @@ namespace Host
         private IEnumerator Jump(Animator animator)
         {
             var hero = GetComponentInParent<UnityHero>();
-            Vector3 from = transform.position, to = hero.transform.parent.position;
-            to.y = from.y;
+            var move = hero.transform.parent.position - hero.transform.position;
+            // A body that physics has taken over falls (no gravity is simulated): the model is carried below the board.
+            var body = hero.GetComponent<Rigidbody>();
+            move.y = body != null && !body.isKinematic ? -2 : 0;
             var time = Length / animator.speed;
             for (float t = 0; t < time; t += Time.deltaTime)
             {
-                transform.position = from + (to - from) * (t / time);
+                transform.position = hero.transform.position + move * (t / time);
                 yield return null;
             }
+            // The hero stays where the move took it: its body is brought under the model.
+            var at = hero.transform.position + move;
             transform.localPosition = Vector3.zero;
+            hero.transform.position = at;
             hero.JumpEnd();
             animator.GetBehaviour<BoardHiroIdleBehaviour>().OnStateEnter(animator, default, 0);
         }

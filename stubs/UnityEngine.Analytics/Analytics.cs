@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.Analytics (Unity Analytics): keeps each custom event with its data in
-// Analytics.Events, readable by tests, and answers Ok to every call; sends nothing.
+// Analytics.Events, readable by tests, prints a line for it, and answers Ok to every call; sends nothing.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Analytics
 {
@@ -15,6 +17,7 @@ namespace UnityEngine.Analytics
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             Events.Add(new KeyValuePair<string, IDictionary<string, object>>(customEventName, eventData));
+            Console.WriteLine("CustomEvent: " + customEventName + " " + string.Join(", ", eventData.Select(pair => pair.Key + "=" + pair.Value)));
             return AnalyticsResult.Ok;
         }
 

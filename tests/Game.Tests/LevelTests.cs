@@ -6,6 +6,7 @@ using Radiant.Boxes;
 using Radiant.Boxes.Action;
 using Radiant.Core;
 using UnityEngine;
+using UnityEngine.Analytics;
 using UnityEngine.UI;
 using Xunit;
 
@@ -103,6 +104,7 @@ namespace Game.Tests
             World.Do("click HeroTutorial", "drag ForwardSpawner " + First, "click PlayButton", "wait 3");
             Assert.True(HeroOn(1, 1));
             Assert.Contains("EmptyStarOnContinueSign/Label \"1 star\"", World.Do("show"));
+            Assert.Contains("nothing on screen is called ForwardSpawner", World.Do("drag ForwardSpawner " + Second));
             Assert.Equal((1, 2), (Profile.GetStarsForLevel(1), Profile.UnlockedLevel));
             World.Do("click RetryButton", "wait 1");
             Assert.True(HeroOn(1, 0));
@@ -126,6 +128,40 @@ namespace Game.Tests
             Assert.True(HeroOn(1, 0));
             Assert.Equal(0, Profile.GetStarsForLevel(1));
             Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void WalkingOffTheBoardEndsTheRunOnceWithNoStars()
+        {
+            Open(1);
+            Analytics.Events.Clear();
+            World.Do("click HeroTutorial", "type CodeField Forward Forward Forward", "wait 8");
+            Assert.False(Simulating);
+            Assert.Single(Analytics.Events, e => e.Key == "Simulation");
+            Assert.True(HeroOn(1, 0));
+            Assert.Equal(0, Profile.GetStarsForLevel(1));
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void TheLevelTimeStopsWhileTheGameIsInTheBackground()
+        {
+            Open(1);
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            World.Do("click HeroTutorial", "pause 2", "type CodeField Forward Forward", "wait 5");
+            Assert.Equal(2, Profile.GetStarsForLevel(1));
+            Assert.True(clock.Elapsed.TotalSeconds > 2);
+            Assert.InRange(Profile.GetTimeSpent(1), 0.001, 2);
+        }
+
+        [Fact]
+        public void TheCameraTiltsWithTheDevice()
+        {
+            Open(1);
+            World.Do("click HeroTutorial", "wait 5", "tilt 1", "wait 3");
+            Assert.True(Camera.main.transform.rotation.x < -0.02f);
+            World.Do("tilt -1", "wait 3");
+            Assert.True(Camera.main.transform.rotation.x > 0.02f);
         }
 
         [Theory]
