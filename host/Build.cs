@@ -66,9 +66,9 @@ namespace Host
         {
             for (var type = target.GetType(); type != null; type = type.BaseType)
             {
-                const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+                const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
                 var field = type.GetField(member, flags);
-                if (field != null) { field.SetValue(field.IsStatic ? null : target, value); return target; }
+                if (field != null) { field.SetValue(target, value); return target; }
                 var property = type.GetProperty(member, flags);
                 if (property != null && property.CanWrite) { property.SetValue(target, value); return target; }
             }

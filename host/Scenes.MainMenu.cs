@@ -85,8 +85,8 @@ namespace Host
             var credits = Credits(canvas, menu);
             credits.gameObject.SetActive(false);
             UserProfiles(canvas);
-            var lockWindow = Window<MainMenuWindow>("ParentalLockWindow", canvas);
             var parents = Window<ParentsWindow>("ParentsWindow", canvas);
+            var lockWindow = LockWindow(canvas, "ParentalLockWindow", parents);
             var reset = Window<ResetProgressWindow>("ResetProgressWindow", canvas);
             var language = Window<LanguageWindow>("LanguageWindow", canvas);
             var email = Window<EmailWindow>("EmailWindow", canvas);
@@ -104,12 +104,6 @@ namespace Host
             SoundButton("SoundButton", sliding.ButtonContainer, 30, SoundButtonType.soundEffectsVolume, "Sound");
             Build.Button("LanguageButton", sliding.ButtonContainer, language.OpenWindow, 0, -30, "Language");
             Build.Button("ParentsButton", sliding.ButtonContainer, lockWindow.OpenWindow, 0, -90, "Parents");
-
-            var lockButton = Build.Ui("ParentalLockButton", lockWindow.Window.transform, 0, 0, 160, 80, typeof(Image)).AddComponent<ParentalLockButton>();
-            Build.Text("Text", lockButton.transform, "Hold to open");
-            lockButton.Glow = Glow(lockButton.transform).GetComponent<Image>();
-            lockButton.Window = lockWindow;
-            lockButton.ParentsWindow = parents;
 
             parents.Credits = credits;
             parents.SubscribeWindow = email;
@@ -138,19 +132,37 @@ namespace Host
                 Glow(button.transform);
             }
 
-            var emailPanel = email.Window.transform;
-            email.EmailInput = Build.Ui("EmailInput", emailPanel, 0, 100, 300, 40, typeof(Image)).AddComponent<InputField>();
+            EmailForm(email, email.Window.transform.Find("CloseButton").GetComponent<Button>());
+        }
+
+        /// <summary>The e-mail form in the window's panel: the address, the register button and its answers, hidden until one is given.</summary>
+        static void EmailForm(EmailWindow email, Button exit)
+        {
+            var panel = email.Window.transform;
+            email.EmailInput = Build.Ui("EmailInput", panel, 0, -40, 300, 40, typeof(Image)).AddComponent<InputField>();
             email.EmailInput.onValueChange.AddListener(_ => email.OnEmailUpdate());
-            email.RegisterButton = Build.Button("RegisterButton", emailPanel, email.OnRegister, 0, 40, "Subscribe");
-            email.ExitButton = email.Window.transform.Find("CloseButton").GetComponent<Button>();
-            email.LoadingText = Build.Text("LoadingText", emailPanel, "Sending...", 0, -20).gameObject;
-            email.InvaliEmailWarning = Build.Text("InvalidEmailText", emailPanel, "That address does not look right.", 0, -20);
-            email.AlreadyRegisteredWarning = Build.Text("AlreadyRegisteredText", emailPanel, "That address is already subscribed.", 0, -20);
-            email.NetWorkErrorWarning = Build.Text("NetworkErrorText", emailPanel, "No connection. Try again later.", 0, -20);
-            email.RegisterSuccess = Build.Text("RegisterSuccessText", emailPanel, "Thank you for subscribing!", 0, -20);
+            email.RegisterButton = Build.Button("RegisterButton", panel, email.OnRegister, 0, -90, "Subscribe");
+            email.ExitButton = exit;
+            email.LoadingText = Build.Text("LoadingText", panel, "Sending...", 0, -130).gameObject;
+            email.InvaliEmailWarning = Build.Text("InvalidEmailText", panel, "That address does not look right.", 0, -130);
+            email.AlreadyRegisteredWarning = Build.Text("AlreadyRegisteredText", panel, "That address is already subscribed.", 0, -130);
+            email.NetWorkErrorWarning = Build.Text("NetworkErrorText", panel, "No connection. Try again later.", 0, -130);
+            email.RegisterSuccess = Build.Text("RegisterSuccessText", panel, "Thank you for subscribing!", 0, -130);
             foreach (var warning in new[] { email.LoadingText, email.InvaliEmailWarning.gameObject, email.AlreadyRegisteredWarning.gameObject,
                 email.NetWorkErrorWarning.gameObject, email.RegisterSuccess.gameObject })
                 warning.SetActive(false);
+        }
+
+        /// <summary>A parental lock window: hold its LockButton to pass (on to the parents window, if one is given), or close it.</summary>
+        static MainMenuWindow LockWindow(Transform canvas, string name, MainMenuWindow parents = null)
+        {
+            var window = Window<MainMenuWindow>(name, canvas);
+            Build.Text("Text", window.Window.transform, "For parents: hold the button", 0, 100);
+            var button = Build.Ui("LockButton", window.Window.transform, 0, 0, 100, 100, typeof(Image)).AddComponent<ParentalLockButton>();
+            button.Window = window;
+            button.ParentsWindow = parents;
+            button.Glow = Glow(button.transform).GetComponent<Image>();
+            return window;
         }
 
         /// <summary>A window (Window panel inactive until opened) over a blocker, closed by its CloseButton.</summary>

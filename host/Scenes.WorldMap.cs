@@ -257,27 +257,14 @@ namespace Host
             overlay.RestoreNothingNew = message("RestoreNothingNew", "Nothing new to restore");
             overlay.NothingToRestore = message("NothingToRestore", "There is nothing to restore");
             overlay.PurchaseWithEmail = message("PurchaseWithEmail", "Thank you! Get news by e-mail:");
-            EmailForm(overlay.PurchaseWithEmail.gameObject, overlay.ExitButton.GetComponent<Button>());
+            var email = overlay.PurchaseWithEmail.gameObject.AddComponent<EmailWindow>();
+            email.Window = email.gameObject;
+            EmailForm(email, overlay.ExitButton.GetComponent<Button>());
 
             window.ParentalLockWindow = LockWindow(canvas.transform, "IAPLockWindow");
             return canvas.gameObject;
         }
 
-        static void EmailForm(GameObject go, Button exit)
-        {
-            var email = go.AddComponent<EmailWindow>();
-            email.Window = go;
-            email.EmailInput = Build.Ui("EmailInput", go.transform, 0, -40, 300, 40, typeof(Image)).AddComponent<InputField>();
-            email.RegisterButton = Build.Button("RegisterButton", go.transform, email.OnRegister, 0, -90, "Register");
-            email.ExitButton = exit;
-            email.LoadingText = Build.Text("Loading", go.transform, "Sending...", 0, -130).gameObject;
-            email.InvaliEmailWarning = Build.Text("InvalidEmail", go.transform, "That is not an e-mail address", 0, -130);
-            email.AlreadyRegisteredWarning = Build.Text("AlreadyRegistered", go.transform, "That address is already registered", 0, -130);
-            email.NetWorkErrorWarning = Build.Text("NetworkError", go.transform, "No connection, try again later", 0, -130);
-            email.RegisterSuccess = Build.Text("Registered", go.transform, "Registered, thank you", 0, -130);
-            foreach (var text in new[] { email.LoadingText, email.InvaliEmailWarning.gameObject, email.AlreadyRegisteredWarning.gameObject, email.NetWorkErrorWarning.gameObject, email.RegisterSuccess.gameObject })
-                text.SetActive(false);
-        }
         #endregion
 
         /// <summary>A text showing what the art would: whether an animator's bool is on.</summary>
@@ -288,20 +275,6 @@ namespace Host
             label.Parameter = parameter;
             label.On = on;
             label.Off = off;
-        }
-
-        /// <summary>A parental lock window: hold its LockButton to pass, or close it.</summary>
-        static MainMenuWindow LockWindow(Transform canvas, string name)
-        {
-            var window = Build.Ui(name, canvas, 0, 0, 10, 10).AddComponent<MainMenuWindow>();
-            window.Window = Build.Ui("LockPanel", window.transform, 0, 0, 500, 300, typeof(Image));
-            Build.Text("Text", window.Window.transform, "For parents: hold the button", 0, 100);
-            var button = Build.Ui("LockButton", window.Window.transform, 0, 0, 100, 100, typeof(Image)).AddComponent<ParentalLockButton>();
-            button.Window = window;
-            button.Glow = Build.Ui("Glow", button.transform, 0, 0, 110, 110, typeof(Image)).GetComponent<Image>();
-            Build.Button("LockCloseButton", window.Window.transform, window.CloseWindow, 220, 120, "X");
-            window.Window.SetActive(false);
-            return window;
         }
     }
 

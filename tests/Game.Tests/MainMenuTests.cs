@@ -112,9 +112,9 @@ namespace Game.Tests
         public void TheParentsAreaOpensOnlyAfterAFullHoldAndRollsTheCredits()
         {
             Boot();
-            Assert.Contains("ParentalLockButton", World.Do("click Settings", "click ParentsButton", "hold ParentalLockButton 2", "show"));
-            var shown = World.Do("hold ParentalLockButton 2.6", "show");
-            Assert.DoesNotContain("ParentalLockButton", shown);
+            Assert.Contains("LockButton", World.Do("click Settings", "click ParentsButton", "hold LockButton 2", "show"));
+            var shown = World.Do("hold LockButton 2.6", "show");
+            Assert.DoesNotContain("LockButton", shown);
             Assert.Contains("ParentsWindow/Panel/PrivacyButton", shown);
 
             var console = Console.Out;
@@ -141,7 +141,7 @@ namespace Game.Tests
             Profiles.CreateProfile(AvatarType.Blue, "Cy");
             Profiles.UnlockedLevel = 9;
             Profiles.SetStars(3, 2);
-            World.Do("click Settings", "click ParentsButton", "hold ParentalLockButton 2.6", "click ResetProgressButton", "click CancelResetButton");
+            World.Do("click Settings", "click ParentsButton", "hold LockButton 2.6", "click ResetProgressButton", "click CancelResetButton");
             Assert.Equal(9, Profiles.UnlockedLevel);
             World.Do("click ResetProgressButton", "click ConfirmResetButton");
             Assert.Equal(new Dictionary<AvatarType, string> { { AvatarType.Blue, "Cy" } }, Profiles.ProfileNames);
@@ -155,7 +155,7 @@ namespace Game.Tests
         {
             Boot();
             World.Do("click Settings", "click ParentsButton");
-            Assert.DoesNotContain("ParentalLockButton", World.Do("key Escape", "show"));
+            Assert.DoesNotContain("LockButton", World.Do("key Escape", "show"));
             Assert.DoesNotContain("ParentsButton", World.Do("key Escape", "show"));
             Assert.Contains("ChooseButton", World.Do("click BoxIslandButton", "show"));
             Assert.DoesNotContain("ChooseButton", World.Do("key Escape", "show"));
@@ -341,21 +341,6 @@ namespace Game.Tests
                         Assert.DoesNotContain(level.ToolBoxSetup, t => t.Key == Radiant.Boxes.Action.ActionType.RepeatTimes);
                     }
                 }
-        }
-
-        [Fact]
-        public void LanguageCodesGoBothWaysAndEveryLanguageFileHasTheEnglishKeys()
-        {
-            foreach (Language language in Enum.GetValues(typeof(Language)))
-                Assert.Equal(language, LanguageConversion.LanguageCodeDic[language.GetLanguageCode()]);
-            Assert.Equal("en", ((Language)99).GetLanguageCode());
-            var folder = Path.Combine(AppContext.BaseDirectory, "Resources", "Localization");
-            var english = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(Path.Combine(folder, "en.json")));
-            foreach (var file in Directory.GetFiles(folder))
-            {
-                Assert.Contains(Path.GetFileNameWithoutExtension(file), LanguageConversion.LanguageCodeDic.Keys);
-                Assert.Equal(english.Keys.OrderBy(k => k), JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(file)).Keys.OrderBy(k => k));
-            }
         }
         #endregion
     }

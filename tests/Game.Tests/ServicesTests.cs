@@ -121,7 +121,7 @@ namespace Game.Tests
         public void EmailSubscriptionShowsEachAnswerAndRemembersANewAddress()
         {
             Start();
-            World.Do("click Settings", "click ParentsButton", "hold ParentalLockButton 2.6", "click SubscribeButton");
+            World.Do("click Settings", "click ParentsButton", "hold LockButton 2.6", "click SubscribeButton");
             var window = Commands.Find("EmailWindow").GetComponent<EmailWindow>();
             Func<string, Text> answer = address =>
             {

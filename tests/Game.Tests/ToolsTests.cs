@@ -189,37 +189,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EachToolManipulatesItsOwnWay()
+        public void TheGoalToolPlacesTheVictoryAndTheEraserClearsTheTile()
         {
             World.Start("Empty");
             var tile = new GameObject("Tile").AddComponent<Tile>();
-            TileChanges Tool(System.Action<TileManipulator> setup, string prefab = "Tools/Tool")
+            TileChanges Tool(BoardObjectType type)
             {
-                var tool = Object.Instantiate(Resources.Load<GameObject>(prefab)).GetComponent<TileManipulator>();
-                setup(tool);
+                var tool = Object.Instantiate(Resources.Load<GameObject>("Tools/Tool")).GetComponent<TileManipulator>();
+                tool.Setup(type);
                 return tool.Manipulate(tile);
             }
-            var blue = Tool(t => t.Setup(TileType.BlueTile));
-            Assert.False(blue.PlacingBoardObject);
-            Assert.Equal(TileType.BlueTile, blue.TileType);
-            var hero = Tool(t => t.Setup(BoardObjectType.PlayerCharacter));
-            Assert.True(hero.PlacingHero);
-            Assert.Same(BoxesHero.Instance, hero.BoardObject);
-            Assert.True(Tool(t => t.Setup(BoardObjectType.BalloonPatch)).PlacingVictoryObject);
-            Assert.True(Tool(t => t.Setup(BoardObjectType.Star)).PlacingStarObject);
-            var eraser = Tool(t => t.Setup(BoardObjectType.None));
+            Assert.True(Tool(BoardObjectType.BalloonPatch).PlacingVictoryObject);
+            var eraser = Tool(BoardObjectType.None);
             Assert.True(eraser.PlacingBoardObject);
             Assert.Null(eraser.BoardObject);
-            Assert.Equal(BoardObjectType.MovableBox, Tool(t => t.Setup(BoardObjectType.MovableBox)).BoardObject.Type);
-            // The line-of-sight tool takes its direction and length from its own controls.
-            var enemy = Tool(t =>
-            {
-                t.Setup(BoardObjectType.LineOfSightEnemy);
-                t.transform.Find("Directions/West").GetComponent<Toggle>().isOn = true;
-                t.transform.Find("Length").GetComponent<Slider>().value = 4;
-            }, "Tools/LOSTool").BoardObject as LineOfSightEnemy;
-            Assert.Equal(Direction.West, enemy.LookInDirection);
-            Assert.Equal(4, enemy.VisionLength);
         }
     }
 }

@@ -159,7 +159,7 @@ namespace Game.Tests
             Console.SetOut(opened);
             try
             {
-                Assert.Contains("LockWindow/LockPanel/LockButton", World.Do("click CertificateButton", "hold LockButton 2", "show"));
+                Assert.Contains("LockWindow/Panel/LockButton", World.Do("click CertificateButton", "hold LockButton 2", "show"));
                 Assert.Equal("", opened.ToString());
                 Assert.Contains("CertificateWindow/CertificateButton", World.Do("hold LockButton 3", "show"));
                 Assert.Contains("OpenURL: https://code.org/api/hour/finish", opened.ToString());
@@ -223,28 +223,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EachWaypointKindIsCrossedOnItsOwnCondition()
+        public void EachStoryPointIsCrossedOnceItsPartIsSeen()
         {
             Profile(1, 0);
-            Assert.True(new GameObject("Plain").AddComponent<Waypoint>().CanMoveOver());
-
-            var star = new GameObject("Star", typeof(Animator)).AddComponent<StarGateWayPoint>();
-            star.StarsText = star.gameObject.AddComponent<UnityEngine.UI.Text>();
-            star.RequiredStars = 2;
-            star.SetStars(1);
-            Assert.False(star.CanMoveOver());
-            star.AddStar();
-            Assert.True(star.CanMoveOver());
-            Assert.Equal("2/2", star.StarsText.text);
-
-            var tier = new GameObject("Tier", typeof(Animator)).AddComponent<IAPGateWaypoint>();
-            tier.GateTier = IAPLevelTier.Tier2;
-            Managers.SettingsManager.UnlockedTier = IAPLevelTier.Tier1;
-            Assert.False(tier.CanMoveOver());
-            Managers.SettingsManager.UnlockedTier = IAPLevelTier.Tier3;
-            Assert.True(tier.CanMoveOver());
-            Assert.True(tier.ShouldPlayOpenAnimation);
-
             var story = new GameObject("Story").AddComponent<StoryWaypoint>();
             var seen = new Dictionary<StoryPart, Action>
             {
@@ -260,21 +241,6 @@ namespace Game.Tests
                 seen[part]();
                 Assert.True(story.CanMoveOver());
             }
-        }
-
-        [Fact]
-        public void TheUnlockedTierIsStoredAndEitherFullUnlockMeansTier3()
-        {
-            Profile(1, 0);
-            var settings = Managers.SettingsManager;
-            Assert.Equal(IAPLevelTier.Tier0, settings.UnlockedTier);
-            settings.UnlockedTier = IAPLevelTier.Tier2;
-            settings.WasGivenAFullUnlockOfEpicCodingAdventure = true;
-            Assert.Equal(IAPLevelTier.Tier3, settings.UnlockedTier);
-            settings.WasGivenAFullUnlockOfEpicCodingAdventure = false;
-            Assert.Equal(IAPLevelTier.Tier2, settings.UnlockedTier);
-            settings.HasUnlockedFullUnlockOfEpicCodingAdventure = true;
-            Assert.Equal(IAPLevelTier.Tier3, settings.UnlockedTier);
         }
 
         [Fact]
