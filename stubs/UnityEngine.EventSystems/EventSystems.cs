@@ -31,7 +31,6 @@ namespace UnityEngine.EventSystems
         public GameObject pointerPress { get; set; }
         /// <summary>Receives the drag events; a handler may hand the drag on or clear it.</summary>
         public GameObject pointerDrag { get; set; }
-        public bool dragging { get; set; }
     }
 
     public interface IEventSystemHandler { }

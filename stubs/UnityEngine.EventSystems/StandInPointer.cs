@@ -82,24 +82,13 @@ namespace UnityEngine.EventSystems
         public static void Click(GameObject target, int pointerId = 0) { Down(target, pointerId); Up(pointerId); }
 
         /// <summary>
-        /// Presses at from, crosses the drag threshold, moves to to in equal steps and rests there (Rest moves), a
+        /// Presses target at its centre, crosses the drag threshold, moves to to in equal steps and rests there (Rest moves), a
         /// frame a move, and releases, as a finger does.
         /// </summary>
-        public static void Drag(Vector2 from, Vector2 to, int steps = 4, int pointerId = 0)
-        {
-            Down(from, pointerId);
-            MoveAndRelease(from, to, steps, pointerId);
-        }
-
         public static void Drag(GameObject target, Vector2 to, int steps = 4, int pointerId = 0)
         {
             Down(target, pointerId);
             MoveAndRelease(Centre(target), to, steps, pointerId);
-        }
-
-        public static void Submit(GameObject target)
-        {
-            Send<ISubmitHandler>(Handler<ISubmitHandler>(target), h => h.OnSubmit(new BaseEventData()));
         }
 
         /// <summary>Replaces the text of the InputField on or under target as typing would, then ends the edit.</summary>

@@ -13,7 +13,6 @@ namespace UnityEngine.Events
         private List<TAction> _calls = new List<TAction>();
 
         public void AddListener(TAction call) { _calls.Add(call); }
-        public void RemoveListener(TAction call) { _calls.Remove(call); }
         public void RemoveAllListeners() { _calls.Clear(); }
 
         /// <summary>The listeners present when Invoke starts; those added or removed meanwhile wait for the next Invoke.</summary>

@@ -38,12 +38,11 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
-        public UnityEvent onClick { get; set; } = new UnityEvent();
+        public UnityEvent onClick { get; } = new UnityEvent();
 
         public virtual void OnPointerClick(PointerEventData eventData) { Press(); }
-        public virtual void OnSubmit(BaseEventData eventData) { Press(); }
 
         private void Press()
         {
@@ -53,9 +52,9 @@ namespace UnityEngine.UI
     }
 
     /// <summary>A click flips it, except that a toggle on in a group stays on.</summary>
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
-        public UnityEvent<bool> onValueChanged { get; set; } = new UnityEvent<bool>();
+        public UnityEvent<bool> onValueChanged { get; } = new UnityEvent<bool>();
         private bool _isOn;
         private ToggleGroup _group;
 
@@ -85,7 +84,6 @@ namespace UnityEngine.UI
         }
 
         public virtual void OnPointerClick(PointerEventData eventData) { Flip(); }
-        public virtual void OnSubmit(BaseEventData eventData) { Flip(); }
 
         private void Flip()
         {
@@ -110,7 +108,7 @@ namespace UnityEngine.UI
     /// <summary>A press or a drag sets the value from the pointer's place along it: minValue at its left end.</summary>
     public class Slider : Selectable, IDragHandler
     {
-        public UnityEvent<float> onValueChanged { get; set; } = new UnityEvent<float>();
+        public UnityEvent<float> onValueChanged { get; } = new UnityEvent<float>();
         public float minValue { get; set; }
         public float maxValue { get; set; } = 1f;
         public bool wholeNumbers { get; set; }
@@ -147,8 +145,8 @@ namespace UnityEngine.UI
     /// <summary>StandInPointer.Type enters text as a user would: onValueChange, then onEndEdit.</summary>
     public class InputField : Selectable
     {
-        public UnityEvent<string> onValueChange { get; set; } = new UnityEvent<string>();
-        public UnityEvent<string> onEndEdit { get; set; } = new UnityEvent<string>();
+        public UnityEvent<string> onValueChange { get; } = new UnityEvent<string>();
+        public UnityEvent<string> onEndEdit { get; } = new UnityEvent<string>();
         private string _text = string.Empty;
 
         public string text

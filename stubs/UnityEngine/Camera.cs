@@ -28,7 +28,7 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
-        public float scaleFactor { get; set; } = 1f;
+        public float scaleFactor { get; } = 1f;
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }
         public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);

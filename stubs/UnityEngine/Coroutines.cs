@@ -43,6 +43,6 @@ namespace UnityEngine
 
     public class ResourceRequest : AsyncOperation
     {
-        public Object asset { get; internal set; }
+        public Object asset { get; }
     }
 }

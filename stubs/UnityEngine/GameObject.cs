@@ -23,7 +23,7 @@ namespace UnityEngine
         public Transform transform => (Transform)_components[0];
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
-        public bool isStatic { get; set; }
+        public bool isStatic { get; }
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && (transform._parent == null || transform._parent.gameObject.activeInHierarchy);
 

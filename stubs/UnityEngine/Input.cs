@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Input, KeyCode and Touch (Unity engine): keys, mouse buttons, touches and acceleration as fed
-// by the start through StandIn; a key's "down" and "up" last for the frame that follows the feed.
+// Stand-in for UnityEngine.Input, KeyCode and Touch (Unity engine): keys, mouse buttons and acceleration as fed by the
+// start through StandIn (no touches are fed); a key's "down" and "up" last for the frame that follows the feed.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,8 +14,8 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
-        public float pressure { get; set; }
+        public int fingerId { get; }
+        public float pressure { get; }
     }
 
     public static class Input

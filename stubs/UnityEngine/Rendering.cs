@@ -4,7 +4,6 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public Material sharedMaterial { get; set; }
     }
     public sealed class MeshRenderer : Renderer { }
@@ -26,16 +25,14 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
     }
 
     public sealed class ParticleSystem : Component
     {
         public float startSize { get; set; } = 1f;
-        public float duration { get; set; } = 1f;
+        public float duration { get; } = 1f;
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
         public void Clear() { }
     }
 }

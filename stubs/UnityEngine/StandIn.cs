@@ -40,8 +40,6 @@ namespace UnityEngine
             Input.mousePosition = position;
             if (down != null) Input.Feed(KeyCode.Mouse0, down.Value);
         }
-        /// <summary>Sets the touches seen from now on.</summary>
-        public static void Touches(params Touch[] touches) => Input.s_touches = touches.ToList();
         public static void Acceleration(Vector3 value) => Input.acceleration = value;
         /// <summary>Sends OnApplicationPause(paused) to every MonoBehaviour, as when the app goes to or comes from the background.</summary>
         public static void ApplicationPause(bool paused)

@@ -56,7 +56,7 @@ namespace UnityEngine
         /// <summary>Turns forward (+z) towards the point; the up hint is not needed for the plain turn.</summary>
         public void LookAt(Vector3 worldPosition, Vector3 worldUp) => rotation = Quaternion.LookRotation(worldPosition - position);
 
-        public Transform parent { get => _parent; set => SetParent(value, true); }
+        public Transform parent { get => _parent; }
         public int childCount => _children.Count;
         public Transform GetChild(int index) => _children[index];
         public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
