@@ -85,18 +85,20 @@ namespace Host
     }
 
     /// <summary>
-    /// Stands in for an animator's show and hide clips: while its bool parameter is off, the panel is faded out
-    /// (alpha 0, no raycasts) but stays active, as a panel slid off screen does.
+    /// Stands in for an animator's show and hide clips: while its bool parameter (of the nearest animator, its own or a
+    /// parent's) is off, the panel is faded out (alpha 0, no raycasts) but stays active, as a panel slid off screen does.
+    /// CoveredWhileOn turns it round, for art that covers the panel while the bool is on.
     /// </summary>
     public class AnimatorPanel : MonoBehaviour
     {
         public string Parameter = "OnScreen";
+        public bool CoveredWhileOn;
 
         private void Awake() { LateUpdate(); }
 
         private void LateUpdate()
         {
-            var shown = GetComponent<Animator>().GetBool(Parameter);
+            var shown = GetComponentInParent<Animator>().GetBool(Parameter) != CoveredWhileOn;
             var group = GetComponent<CanvasGroup>();
             group.alpha = shown ? 1 : 0;
             group.blocksRaycasts = shown;

@@ -27,7 +27,7 @@ namespace Host
   wait SECONDS             let simulated time pass
   pause SECONDS            to the background, let the seconds pass on the clock, back
   tilt Z                   the device's z acceleration, -1 to 1 (the level's camera tilts with it)
-  show                     the scene, what is on screen with texts and states, and the board
+  show                     the scene, what is on screen with texts and states, the board and the camera
   quit";
 
         private readonly TextWriter _out;

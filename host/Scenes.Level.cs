@@ -102,7 +102,11 @@ namespace Host
 
             var toolbox = Build.Ui("ToolBox", canvas, -452, -54, 120, 660, typeof(ToolBoxController), typeof(Animator));
             toolbox.tag = "ToolBoxManager";
-            var spawners = Build.Ui("Spawners", toolbox.transform, 0, 0, 120, 660, typeof(CanvasGroup), typeof(DebugFill));
+            // The debug fill's art covers the spawners while it is on.
+            var spawners = Build.Ui("Spawners", toolbox.transform, 0, 0, 120, 660, typeof(CanvasGroup));
+            var cover = spawners.AddComponent<AnimatorPanel>();
+            cover.Parameter = "ShowDebugFill";
+            cover.CoveredWhileOn = true;
             for (int i = 0; i < Spawners.Length; i++)
             {
                 var spawner = Build.Ui(Spawners[i] + "Spawner", spawners.transform, 0, 290 - 60 * i, 100, 50, typeof(Image), typeof(Button), typeof(ATokenSpawner));
@@ -439,17 +443,6 @@ namespace Host
         private void LateUpdate()
         {
             foreach (Transform child in transform) child.gameObject.SetActive(When());
-        }
-    }
-
-    /// <summary>Stands in for the toolbox's debug fill: while its animator's ShowDebugFill is on, the art covers the spawners, which can't be seen or pressed.</summary>
-    public class DebugFill : MonoBehaviour
-    {
-        private void LateUpdate()
-        {
-            var covered = GetComponentInParent<Animator>().GetBool("ShowDebugFill");
-            GetComponent<CanvasGroup>().alpha = covered ? 0 : 1;
-            GetComponent<CanvasGroup>().blocksRaycasts = !covered;
         }
     }
 
