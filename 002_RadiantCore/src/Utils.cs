@@ -84,9 +84,9 @@ namespace Radiant.Core {
             else if (dic1.Count() != dic2.Count())
                 return false;            
             else {
-                // Keys and values are each compared as unordered multisets.
-                return Utils.ListEqual (dic1.Keys, dic2.Keys) &&
-                       Utils.ListEqual (dic1.Values, dic2.Values);
+                // Each key must hold an equal value in both.
+                return dic1.All(pair => dic2.TryGetValue(pair.Key, out TValue value) &&
+                                        EqualityComparer<TValue>.Default.Equals(pair.Value, value));
             }
         }
 
@@ -99,11 +99,9 @@ namespace Radiant.Core {
             if (dic1.Count() != dic2.Count())
                 return false;
 
-            // Value lists are flattened, so how items are split across lists and their order do
-            // not matter.
-            return Utils.ListEqual (dic1.Keys, dic2.Keys) &&
-                   Utils.ListEqual (from list in dic1.Values from i in list select i, 
-                                     from list in dic2.Values from i in list select i);
+            // Each key's value lists are compared as unordered multisets.
+            return dic1.All(pair => dic2.TryGetValue(pair.Key, out List<TValue> list) &&
+                                    Utils.ListEqual (pair.Value, list));
         }
 
         /// <returns>Null if it's not a value type(SupportsValueType)</returns>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Radiant.Boxes;
 using Radiant.Boxes.Action;
@@ -50,10 +51,22 @@ namespace Game.Tests
         [Theory]
         [InlineData(". . . E3W", true)]
         [InlineData(". # . E3W", false)]
+        [InlineData(". . . E3WY", true)]
+        [InlineData(". . . YE3W", true)]
         public void LineOfSightEnemyKillsAHeroInItsUnblockedVision(string bottomRow, bool killed)
         {
             var board = TestBoards.Parse("....", "....", "P...", bottomRow);
             Assert.Equal(killed, ActionFactory.GetSimpleAction(ActionType.Backward).Perform(board).HeroKilled);
+        }
+
+        [Fact]
+        public void DictionaryEqualsPairsEachKeyWithItsValue()
+        {
+            var ab = new Dictionary<string, int> { { "a", 1 }, { "b", 2 } };
+            Assert.True(Radiant.Core.Utils.DictionaryEquals(ab, new Dictionary<string, int> { { "b", 2 }, { "a", 1 } }));
+            Assert.False(Radiant.Core.Utils.DictionaryEquals(ab, new Dictionary<string, int> { { "a", 2 }, { "b", 1 } }));
+            Assert.False(Radiant.Core.Utils.DictionaryEquals(new Dictionary<string, List<int>> { { "a", new List<int> { 1 } }, { "b", new List<int> { 2 } } },
+                new Dictionary<string, List<int>> { { "a", new List<int> { 2 } }, { "b", new List<int> { 1 } } }));
         }
     }
 }

@@ -68,7 +68,7 @@ namespace Radiant.Boxes
 
                     // A tile may stack several codes, such as "P*" for the hero standing on a
                     // target. Characters outside this pattern are skipped.
-                    IEnumerable<Match> matchesTest = Regex.Matches(tile, @"(E([0-9][ESNW])?|\.|X|D|V|\*|Y|B|R|G|P|#)+").Cast<Match>();
+                    IEnumerable<Match> matchesTest = Regex.Matches(tile, @"E([0-9][ESNW])?|\.|X|D|V|\*|Y|B|R|G|P|#").Cast<Match>();
                     IEnumerable<string> objects =
                         matchesTest.Where(value => value.Success).Select(value => value.Value);
                     foreach (string token in objects)
