@@ -55,10 +55,10 @@ public class ATokenSpawner : UIBehaviour, IDragHandler, IBeginDragHandler, IPoin
 
     public void SetMaxSpawnCounter(int maxNumberOfTokens)
     {
-        // Runs before MaxSpawnCount is set, so the setter still checks the previous level's limit
-        // and count; the count is also never reset here.
-        AllowTokenSpawning = maxNumberOfTokens != 0;
+        // Runs after MaxSpawnCount is set, so the setter checks this level's limit; the count is
+        // never reset here.
         MaxSpawnCount = maxNumberOfTokens;
+        AllowTokenSpawning = maxNumberOfTokens != 0;
 
         if (MaxSpawnCount < 0)
         {
