@@ -174,7 +174,7 @@ public abstract class AWorldMapController : UIBehaviour
         if (finalRemove != null)
         {
             Vector3 newPosition = finalRemove.RectTransform.localPosition + finalRemove.CharacterAnchor.transform.localPosition;
-            PlayerCharacter.position = newPosition;
+            PlayerCharacter.localPosition = newPosition;
             SwitchSelectedLevel(finalRemove);
         }
     }
@@ -205,6 +205,15 @@ public abstract class AWorldMapController : UIBehaviour
         // reads _hiroMovingToLevel again, so the running hop chain turns toward the new level.
         if (_hiroMovingFromlevel != _hiroMovingToLevel || IsAnimatingCharacter)
         {
+            // Turning back between two levels: the waypoints passed so far are walked back from
+            // the level ahead.
+            bool forward = _hiroMovingFromlevel < _hiroMovingToLevel;
+            if (_currentWaypoint > 0 && (forward ? level.LevelNumber <= _hiroMovingFromlevel : level.LevelNumber >= _hiroMovingFromlevel))
+            {
+                var between = LevelButtons[forward ? _hiroMovingFromlevel : _hiroMovingFromlevel - 1];
+                _hiroMovingFromlevel += forward ? 1 : -1;
+                _currentWaypoint = GetWaypointsPosition(between).Count() - _currentWaypoint + 1;
+            }
             _hiroMovingToLevel = level.LevelNumber;
             SwitchSelectedLevel(level);
             CenterOn(SelectedLevel.RectTransform);
@@ -226,6 +235,7 @@ public abstract class AWorldMapController : UIBehaviour
         // If the character doesn't move, we can't use a path
         if (path.Length == 0)
         {
+            PlayerJumpEnd();
             return;
         }
 

@@ -47,6 +47,12 @@ namespace Game.Tests
 
         static T Find<T>(string name) where T : Component => Commands.Find(name).GetComponent<T>();
 
+        static bool HeroOnAnchorOf(string level)
+        {
+            var anchor = Find<LevelButton>(level).CharacterAnchor;
+            return (Find<RectTransform>("Hero").localPosition - anchor.localPosition - anchor.parent.localPosition).magnitude < 1;
+        }
+
         static void Purchase(Action buy)
         {
             UnityPurchasing.StorePays = true;
@@ -63,13 +69,16 @@ namespace Game.Tests
             Assert.Contains("Level3 image unlocked, 2 stars", shown);
             Assert.Contains("Level6 image unlocked, 0 stars", shown);
             Assert.Contains("Level7 image locked", shown);
+            // Turned back on the way to level 6, past its first waypoint: the hero walks back to level 5.
+            World.Do("click Level6", "click Level5", "wait 1");
+            Assert.True(HeroOnAnchorOf("Level5"));
+            Assert.Contains("HeroIdle", World.Do("show"));
 
             shown = World.Do("click Level7", "click Level2", "wait 1", "show");
             Assert.Contains("Level2 image selected, 2 stars", shown);
             Assert.Contains("Level5 image unlocked, 2 stars", shown);
             Assert.Equal(2, Progress.SelectedLevel);
-            var anchor = Find<LevelButton>("Level2").CharacterAnchor;
-            Assert.True((Find<RectTransform>("Hero").localPosition - anchor.localPosition - anchor.parent.localPosition).magnitude < 1);
+            Assert.True(HeroOnAnchorOf("Level2"));
 
             World.Do("click Level2", "wait 3");
             Assert.Equal("OasisCaveLevelScene", Application.loadedLevelName);
