@@ -147,14 +147,20 @@ namespace BoxIsland.Manager
             }
 
             UndoInProgress = true;
-            // The action runs before its removal; it may push new entries, which would shift
-            // TopIndex so a different entry gets removed.
+            // The action is removed before it runs, so the entries it pushes stay and a stack it
+            // clears is left empty.
             var action = _undoStack[TopIndex];
-            // If the action throws, UndoInProgress stays true and all later undo and remove calls
-            // are ignored.
-            action.Invoke();
             _undoStack.RemoveAt(TopIndex);
-            UndoInProgress = false;
+            // If the action throws, UndoInProgress is still cleared, so later undo and remove
+            // calls work.
+            try
+            {
+                action.Invoke();
+            }
+            finally
+            {
+                UndoInProgress = false;
+            }
             return true;
         }
     }
