@@ -265,9 +265,9 @@ public class DownloadController : MonoBehaviour
 			
 			while(!environmentLoadOpperation.IsDone ())
 			{
-				// _downloadScreen is used without a check here, so it must have been created
-				// earlier when the bundle was already downloaded.
-				_downloadScreen.DownloadProgress = environmentLoadOpperation.Progress;
+				// No screen exists when the bundle was already downloaded and none was shown before.
+				if(_downloadScreen)
+					_downloadScreen.DownloadProgress = environmentLoadOpperation.Progress;
 				yield return null;
 			}
 			
