@@ -38,9 +38,9 @@ public class EdgeTile : Tile, IInteractableWorldObject
                 allActiveTiles.SetActive(true);
 
                 var c = GetComponent<BoxCollider>();
-                // Side walls switch off their collider, which also stops this tile's own trigger
-                // for them.
-                c.enabled = false;
+                // Side walls keep their collider on, so this tile's own trigger crushes what is
+                // pushed into them.
+                c.enabled = true;
             }
         }
     }

@@ -20,7 +20,7 @@ namespace Game.Tests
 
         /// <summary>
         /// 1: three stars and an enemy (with the overlay tutorial of level 1); 2: a locked Forward and a forced tutorial;
-        /// 3: no stars, so token counts decide; 4: a forced tutorial with a condition.
+        /// 3: no stars, so token counts decide; 4: a forced tutorial with a condition; 5: a box beside the right edge.
         /// </summary>
         static readonly LevelInfo[] Levels =
         {
@@ -28,6 +28,7 @@ namespace Game.Tests
             Level(new[] { ".*.", ".*.", ".P." }, "Forward=-1 Right=-1", 2, 3, "Forward Forward", "Forward", true),
             Level(new[] { "R..", "B..", "P.." }, "Forward=-1 Right=-1 RepeatUntil=-1 If=-1", 2, 3),
             Level(new[] { "R..", "B..", "P.." }, "Forward=-1 RepeatUntil=-1", 2, 3, "RepeatUntil(OnRedTile){Forward}", "", true),
+            Level(new[] { "..V", "...", ".P#" }, "Forward=-1 Right=-1", 2, 3),
         };
 
         static LevelInfo Level(string[] board, string toolbox, int optimal, int subOptimal, string solution = "", string preAssembled = "", bool forced = false)
@@ -39,14 +40,14 @@ namespace Game.Tests
         static IUserProfileManager Profile => Managers.UserProfileManager;
         static bool Simulating => GameController.SimulationController.IsSimulating;
 
-        /// <summary>Boots with these levels and a new profile, and opens a level in the oasis cave (below level 6); returns the screen.</summary>
-        static string Open(int level)
+        /// <summary>Boots with these levels and a new profile, and opens a level in the oasis cave (below level 6) or the given environment; returns the screen.</summary>
+        static string Open(int level, EnvironmentType environment = EnvironmentType.OasisCave)
         {
             World.Start();
             World.Do("wait 2");
             Managers.GameEditionManager.SetupManager(new GameEditionManagerSetupInfo
             {
-                BoxIsland = new[] { new LevelManagerInfo { LevelInfos = Levels, LevelsEnvironments = new[] { new LevelEnvironment { Environment = EnvironmentType.OasisCave, StartLevel = 1 } } } },
+                BoxIsland = new[] { new LevelManagerInfo { LevelInfos = Levels, LevelsEnvironments = new[] { new LevelEnvironment { Environment = environment, StartLevel = 1 } } } },
                 HourOfCode = new LevelManagerInfo[0]
             });
             Managers.GameEditionManager.ChangeActiveEdition(GameEdition.BoxIsland, 0);
@@ -54,7 +55,8 @@ namespace Game.Tests
             Profile.ActivateProfile(AvatarType.Green, GameEdition.BoxIsland, 0);
             Profile.HasSeenStoryBeginning = true;
             Profile.UnlockedLevel = Profile.SelectedLevel = level;
-            SceneController.LoadWorldMap();
+            if (environment == EnvironmentType.OasisCave) SceneController.LoadWorldMap();
+            else SceneController.LoadEnvironment(environment);
             return World.Do("wait 3", "show");
         }
 
@@ -140,6 +142,17 @@ namespace Game.Tests
             Assert.Single(Analytics.Events, e => e.Key == "Simulation");
             Assert.True(HeroOn(1, 0));
             Assert.Equal(0, Profile.GetStarsForLevel(1));
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void ABoxPushedIntoASideWallOfTheDarkForestIsCrushed()
+        {
+            Open(5, EnvironmentType.ForestDark);
+            World.Do("click HeroTutorial", "type CodeField Right", "wait 0.8");
+            Assert.True(GameObject.Find("MovableBoxCollide(Clone)").GetComponent<AudioSource>().isPlaying);
+            World.Do("wait 1");
+            Assert.Null(GameObject.Find("MovableBox(Clone)"));
             Assert.Empty(StandIn.Exceptions);
         }
 
