@@ -17,7 +17,9 @@ public class HeroTutorial : MonoBehaviour, IPointerDownHandler
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        DismissTutorial();
+        // Only the first press dismisses; the undo entry is gone once the hide has started.
+        if (InputManager.Contains(DismissTutorial))
+            DismissTutorial();
     }
 
     public void PlayTutorial(System.Action doneCallback)
