@@ -53,9 +53,9 @@ public class HourOfCodeCertificateWindow : MonoBehaviour
 			return;
 		}
 
-		float timeBeforeOpen = Time.timeSinceLevelLoad;
-		Application.OpenURL("twitter://post?message=" + TWITTER_TEXT);
-		if (Time.timeSinceLevelLoad - timeBeforeOpen <= 1f)
+		float timeBeforeOpen = Time.realtimeSinceStartup;
+		Application.OpenURL("twitter://post?message=" + WWW.EscapeURL(TWITTER_TEXT));
+		if (Time.realtimeSinceStartup - timeBeforeOpen <= 1f)
 		{
 			Application.OpenURL(webSite);
 		}

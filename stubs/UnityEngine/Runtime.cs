@@ -14,6 +14,8 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float timeSinceLevelLoad => time - s_levelLoadTime;
+        /// <summary>Real seconds since the process started, as on the device's clock.</summary>
+        public static float realtimeSinceStartup => (float)(DateTime.Now - System.Diagnostics.Process.GetCurrentProcess().StartTime).TotalSeconds;
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
         internal static void Advance(float dt) { frameCount++; deltaTime = dt; time += dt; }
