@@ -53,9 +53,9 @@ public class LevelEditorBoardLoader : MonoBehaviour {
             boardSelector.transform.SetParent(BoardList, false);
             boardSelector.GetComponentInChildren<Text>().text = selectedLevel.LevelPackName + " " + selectedLevel.Name;
 
-            // Key is pack name plus board name with no separator, lowercased, so a query of
-            // "pack1board" matches pack "Pack1", board "Board".
-            fileNames[(selectedLevel.LevelPackName + selectedLevel.Name).ToLower()] = boardSelector;
+            // Key is pack name plus board name with no separator, lowercased and without
+            // underscores and spaces as the query, so "pack1 board" matches pack "Pack1", board "Board".
+            fileNames[(selectedLevel.LevelPackName + selectedLevel.Name).ToLower().Replace("_", string.Empty).Replace(" ", string.Empty)] = boardSelector;
 
         }
 	}

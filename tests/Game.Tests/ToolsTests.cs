@@ -149,6 +149,13 @@ namespace Game.Tests
             Assert.IsType<LineOfSightEnemy>(board.BoardObjects[3, 3]);
             Assert.Equal(("BoxAndEnemies", "Forward Forward Forward Right Right"), (Editor.SavePanel.FileName, Editor.SavePanel.Solution));
             Assert.False(Editor.LoadPanel.gameObject.activeSelf);
+
+            // A name with an underscore is found by its name as written.
+            var boards = Path.Combine(System.AppContext.BaseDirectory, "Resources", "BoardBuilderBoards");
+            var named = Path.Combine(boards, "Forest_Two_Words.json");
+            File.WriteAllText(named, File.ReadAllText(Path.Combine(boards, "Forest_BoxAndEnemies.json")).Replace("\"BoxAndEnemies\"", "\"Two_Words\""));
+            try { Assert.Contains("\"Forest Two_Words\"", World.Do("click LoadButton", "click RefreshButton", "type Search two_words", "show")); }
+            finally { File.Delete(named); }
             Assert.Empty(StandIn.Exceptions);
         }
 
