@@ -349,11 +349,12 @@ public class LevelEditorController : MonoBehaviour
         // First() throws if no environment toggle is on, so at least one must be on when this
         // runs.
         EnvironmentType type = EnvironmentButtons.Where(button => button.Toggle.isOn).Select(button => button.EnvironmentType).First();
-        OasisEnvironment.SetActive(false);
+        // Only the chosen environment's scenery is shown, grouped as the tiles' looks are.
+        OasisEnvironment.SetActive(type != EnvironmentType.ForestDark && type != EnvironmentType.VolcanoBeginning && type != EnvironmentType.VolcanoEnd);
         
-        ForestEnvironment.SetActive(false);
+        ForestEnvironment.SetActive(type == EnvironmentType.ForestDark);
 
-        VolcanoEnvironment.SetActive(false);
+        VolcanoEnvironment.SetActive(type == EnvironmentType.VolcanoBeginning || type == EnvironmentType.VolcanoEnd);
 
         FindObjectOfType<EnvironmentController>().Type = type;
 

@@ -49,6 +49,9 @@ namespace Game.Tests
             Assert.Equal(new Location(1, 1), board.HeroLocation);
             World.Do("key LeftControl+Z");
             Assert.Equal(TileType.WhiteTile, Editor.CurrentBoard.Tiles[3, 0]);
+            Assert.NotNull(GameObject.Find("OasisEnvironment"));
+            World.Do("click Forest");
+            Assert.Equal((null, "ForestEnvironment"), (GameObject.Find("OasisEnvironment"), GameObject.Find("ForestEnvironment")?.name));
             Assert.Empty(StandIn.Exceptions);
         }
 
