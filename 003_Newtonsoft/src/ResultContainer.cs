@@ -102,11 +102,11 @@ public class ResultContainer : MonoBehaviour
 	}
 
 	public void NextPressed(){
+		SoundController.SetDefaultVolume();
 		// In the BoxIsland edition, before level 6 is unlocked, the selection jumps to the newest
 		// unlocked level before going back to the map.
 		if(Managers.UserProfileManager.UnlockedLevel < 6 && Managers.GameEditionManager.ActiveEdition == GameEdition.BoxIsland)
         {
-			SoundController.SetDefaultVolume();
 			Managers.UserProfileManager.SelectedLevel = Managers.UserProfileManager.UnlockedLevel;
 		}
 

@@ -151,6 +151,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WinningTheLastLevelPlaysTheEndStoryAndTheCreditsAtFullVolume()
+        {
+            Profile(15, 14);
+            Progress.HasSeenConditionalStory = Progress.HasSeenOasisStoryEnd = Progress.HasSeenForestStoryEnd = true;
+            Managers.SettingsManager.UnlockedTier = IAPLevelTier.Tier3;
+            Progress.SelectedLevel = 15;
+            LoadWorldMap("click PlayButton", "wait 5", "type CodeField Forward RepeatUntil(OnBlueTile){Right}Forward", "wait 10", "click NextButton", "wait 8");
+            Assert.Equal("Credits", Application.loadedLevelName);
+            Assert.True(Progress.HasSeenStoryEnd);
+            Assert.Equal(1f, GameObject.Find("SoundController").GetComponent<AudioSource>().volume);
+        }
+
+        [Fact]
         public void TheHourOfCodeMapOpensTheCertificateAfterTheLastLevelAndTheFunnel()
         {
             Profile(20, 19, GameEdition.HourOfCode, 1);
