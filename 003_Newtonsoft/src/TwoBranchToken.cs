@@ -149,9 +149,9 @@ public class TwoBranchToken : AToken, IConditionalToken
         var twoBranchToken = token as TwoBranchToken;
         if (twoBranchToken != null)
         {
-            if (twoBranchToken.InsideBranchPlacement == p)
+            if (twoBranchToken.InsideBranchPlacement == p && twoBranchToken.TokenType == TokenType)
             {
-                return twoBranchToken.TokenType == TokenType;
+                return true;
             }
         }
         // Climbs one level, passing the placement this token occupies in its parent.

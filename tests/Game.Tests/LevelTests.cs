@@ -100,6 +100,14 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATokenDroppedInsideItsOwnTypeAtAnyDepthGoesAfterIt()
+        {
+            Open(3);
+            World.Do("drag RepeatUntilSpawner " + First, "click RedButton", "drag IfSpawner " + Inside, "click BlueButton", "drag RepeatUntilSpawner 380,504", "click RedButton");
+            Assert.Equal("RepeatUntil(OnRedTile){if(OnBlueTile){}}RepeatUntil(OnRedTile){}", UIController.OnStartToken.GetActionTree().DisplayCompactActionTree());
+        }
+
+        [Fact]
         public void RunsEndInNoStarsAQuickResultOrTheResultsAndUnlockTheNextLevel()
         {
             Open(1);
