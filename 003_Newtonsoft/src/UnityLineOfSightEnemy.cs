@@ -212,8 +212,8 @@ public class UnityLineOfSightEnemy : UnityEnemy<LineOfSightEnemy>
                                                                                              };
 
     /// <summary>
-    /// A push North or South takes the facing-relative clip straight from the facing, while East/West
-    /// pushes rotate it by a quarter turn.
+    /// A push North takes the facing-relative clip straight from the facing, a push South its
+    /// reverse, while East/West pushes rotate it by a quarter turn.
     /// </summary>
     private AnimationType GetAnimationInfo(Direction pushedFormDirection, Direction FacingDirection)
     {
@@ -223,13 +223,13 @@ public class UnityLineOfSightEnemy : UnityEnemy<LineOfSightEnemy>
                 switch (FacingDirection)
                 {
                     case Direction.North:
-                        return AnimationType.MoveForward;
-                    case Direction.South:
                         return AnimationType.MoveBackward;
+                    case Direction.South:
+                        return AnimationType.MoveForward;
                     case Direction.East:
-                        return AnimationType.MoveRight;
-                    case Direction.West:
                         return AnimationType.MoveLeft;
+                    case Direction.West:
+                        return AnimationType.MoveRight;
                 }
 
                 break;

@@ -20,7 +20,8 @@ namespace Game.Tests
 
         /// <summary>
         /// 1: three stars and an enemy (with the overlay tutorial of level 1); 2: a locked Forward and a forced tutorial;
-        /// 3: no stars, so token counts decide; 4: a forced tutorial with a condition; 5: a box beside the right edge.
+        /// 3: no stars, so token counts decide; 4: a forced tutorial with a condition; 5: a box between the hero and
+        /// a north-facing enemy below; 6: a box beside the right edge.
         /// </summary>
         static readonly LevelInfo[] Levels =
         {
@@ -28,6 +29,7 @@ namespace Game.Tests
             Level(new[] { ".*.", ".*.", ".P." }, "Forward=-1 Right=-1", 2, 3, "Forward Forward", "Forward", true),
             Level(new[] { "R..", "B..", "P.." }, "Forward=-1 Right=-1 RepeatUntil=-1 If=-1", 2, 3),
             Level(new[] { "R..", "B..", "P.." }, "Forward=-1 RepeatUntil=-1", 2, 3, "RepeatUntil(OnRedTile){Forward}", "", true),
+            Level(new[] { ". P . V", ". # . .", ". E0N . .", ". . . ." }, "Forward=-1", 2, 3),
             Level(new[] { "..V", "...", ".P#" }, "Forward=-1 Right=-1", 2, 3),
         };
 
@@ -156,11 +158,21 @@ namespace Game.Tests
         [Fact]
         public void ABoxPushedIntoASideWallOfTheDarkForestIsCrushed()
         {
-            Open(5, EnvironmentType.ForestDark);
+            Open(6, EnvironmentType.ForestDark);
             World.Do("click HeroTutorial", "type CodeField Right", "wait 0.8");
             Assert.True(GameObject.Find("MovableBoxCollide(Clone)").GetComponent<AudioSource>().isPlaying);
             World.Do("wait 1");
             Assert.Null(GameObject.Find("MovableBox(Clone)"));
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void AnEnemyPushedSouthPlaysTheMoveThatMatchesItsFacing()
+        {
+            Open(5);
+            World.Do("click HeroTutorial", "type CodeField Backward", "wait 1");
+            var animator = UnityEngine.Object.FindObjectOfType<UnityLineOfSightEnemy>().GetComponentInChildren<Animator>();
+            Assert.Equal((true, false), (animator.GetBool("MoveBackward"), animator.GetBool("MoveForward")));
             Assert.Empty(StandIn.Exceptions);
         }
 
