@@ -213,9 +213,9 @@ public abstract class AToken : UIBehaviour, IPointerClickHandler, IPointerDownHa
                 this.DefaultPlacement.TokenInPlacement.rectTransform.localPosition = -this.rectTransform.localPosition;
             }
 
-            // Arrival is judged on the sum of the x and y offsets being within 0.1 units. Sorting
-            // then drops back to normal, and the target and this token's own placements close.
-            if (0.1f > Mathf.Abs(this.rectTransform.localPosition.x + this.rectTransform.localPosition.y))
+            // Arrival is judged on the sizes of the x and y offsets adding up to within 0.1 units.
+            // Sorting then drops back to normal, and the target and this token's own placements close.
+            if (0.1f > Mathf.Abs(this.rectTransform.localPosition.x) + Mathf.Abs(this.rectTransform.localPosition.y))
             {
                 TokenCanvas.sortingOrder = 0;
                 TokenCanvas.overrideSorting = false;

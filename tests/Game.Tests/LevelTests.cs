@@ -110,6 +110,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATokenDroppedBesideItsSlotSlidesIntoIt()
+        {
+            Open(1);
+            World.Do("click HeroTutorial", "drag ForwardSpawner 320,604");
+            var token = UIController.OnStartToken.DefaultPlacement.TokenInPlacement;
+            Assert.True(token.IsMovingToPlacement);
+            World.Do("wait 1");
+            Assert.Equal(Vector3.zero, token.rectTransform.localPosition);
+        }
+
+        [Fact]
         public void RunsEndInNoStarsAQuickResultOrTheResultsAndUnlockTheNextLevel()
         {
             Open(1);
