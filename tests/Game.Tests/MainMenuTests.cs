@@ -188,6 +188,11 @@ namespace Game.Tests
             Assert.Equal(1, Profiles.UnlockedLevel);
             Profiles.ActivateProfile(AvatarType.Red, GameEdition.HourOfCode, 1);
             Assert.Equal(3, Profiles.UnlockedLevel);
+            // A progression first made while another edition is active is found again under its own.
+            Profiles.ActivateProfile(AvatarType.Red, GameEdition.HourOfCode, 2);
+            Profiles.UnlockedLevel = 4;
+            Profiles.ActivateProfile(AvatarType.Red, GameEdition.HourOfCode, 2);
+            Assert.Equal(4, Profiles.UnlockedLevel);
             Profiles.EditProfileName(AvatarType.Red, "Annie");
             Assert.Throws<KeyNotFoundException>(() => Profiles.EditProfileName(AvatarType.Blue, "Cy"));
 

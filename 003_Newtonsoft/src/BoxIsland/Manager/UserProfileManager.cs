@@ -425,16 +425,15 @@ namespace BoxIsland.Manager
         }
 
         /// <summary>
-        /// A missing progression is created from GameEditionManager's active edition and
-        /// difficulty, not from the arguments. If those differ, a later call for the same arguments
-        /// will not find it and will add another.
+        /// A missing progression is created for the edition and difficulty asked for, so a later
+        /// call for the same arguments finds it.
         /// </summary>
         private void SelectLevelProgression(GameEdition edition, int difficulty)
         {
             var levelProgression = this._activeUserProfile.LevelProgressions.FirstOrDefault(prog => prog.GameEdition == edition && prog.Difficulty == difficulty);
             if (levelProgression == null)
             {
-                levelProgression = new LevelProgression(){ Difficulty = Managers.GameEditionManager.ActiveDifficulty, GameEdition = Managers.GameEditionManager.ActiveEdition };
+                levelProgression = new LevelProgression(){ Difficulty = difficulty, GameEdition = edition };
                 this._activeUserProfile.LevelProgressions.Add(levelProgression);
                 this.SaveProfile(this._activeUserProfile);
             }
