@@ -63,7 +63,7 @@ public class AudioEmitter : MonoBehaviour
         }
         else
         {
-            newInstance = Instantiate(this);
+            newInstance = Instantiate(this, position, Quaternion.identity);
         }
 
         if (Type == SpawnType.SurviveBetweenScenes)

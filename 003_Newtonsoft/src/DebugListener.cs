@@ -14,6 +14,11 @@ public class DebugListener : MonoBehaviour
         MemLogger.Instance.OnEntryAddedCallback += OnLogEntryAdded;
     }
 
+    void OnDestroy()
+    {
+        MemLogger.Instance.OnEntryAddedCallback -= OnLogEntryAdded;
+    }
+
     void OnLogEntryAdded(LogEntry entry)
     {
         Debug.Log(entry.ToString());

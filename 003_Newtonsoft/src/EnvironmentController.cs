@@ -294,12 +294,12 @@ public class EnvironmentController : MonoBehaviour {
 			touchPressure = Mathf.Clamp(touchPressure, TOUCH_PRESSURE_MIN, TOUCH_PRESSURE_MAX);
 			touchPressure = ((PARTICLE_SCALE_EFFECT_MAX - PARTICLE_SCALE_EFFECT_MIN) * touchPressure)/TOUCH_PRESSURE_MAX + PARTICLE_SCALE_EFFECT_MIN;
 			
-			// GetComponentsInChildren includes the root, so the root's start size is scaled twice.
+			// GetComponentsInChildren includes the root, which is scaled first, so it is skipped there.
 			splashPrefab.GetComponent<ParticleSystem> ().startSize *= touchPressure;
 			var particles = splashPrefab.GetComponentsInChildren<ParticleSystem>();
 			foreach (var particle in particles)
 			{
-				particle.startSize *= touchPressure;
+				if (particle.gameObject != splashPrefab) particle.startSize *= touchPressure;
 			}
 			
 			{

@@ -188,6 +188,7 @@ public class LevelEditorSavePanel : MonoBehaviour
 
         if (input == string.Empty)
         {
+            SolutionWarningText.text = string.Empty;
             return;
         }
 
@@ -225,6 +226,7 @@ public class LevelEditorSavePanel : MonoBehaviour
 
         if (input == string.Empty)
         {
+            PreAssembleWarningText.text = string.Empty;
             return;
         }
 

@@ -407,7 +407,7 @@ public class SceneController : MonoBehaviour
             _downloadController.HideError();
             yield return WaitForShowLoadingPanel();
             yield return LoadEmptyScene();
-            yield return LoadScene("WorldMap");
+            yield return LoadScene(Managers.GameEditionManager.ActiveEdition == GameEdition.HourOfCode ? "HourOfCodeWorldMap" : "WorldMap");
         }
 
 

@@ -32,7 +32,7 @@ public class Tile : MonoBehaviour, IPrefabInitializer<TileType>
         chosenTile.SetActive(true);
 
         // Randomize tile appearance (rotate the tile at random multiples of 90°)
-        int multi90 = 90 * Random.Range(0, 3);
+        int multi90 = 90 * Random.Range(0, 4);
         chosenTile.transform.localEulerAngles += new Vector3(0, multi90);
     }
 

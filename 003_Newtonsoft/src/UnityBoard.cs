@@ -278,6 +278,7 @@ public static class UnityBoard
     private static Tile ReplaceTile(Tile oldTile, TileType newTileType)
     {
         var newTile = PrefabRegistry.Instantiate<TileType, Tile>(newTileType);
+        newTile.tag = "Tile";
         newTile.Location = oldTile.Location;
         newTile.transform.SetParent(oldTile.transform.parent);
         newTile.transform.position = new Vector3(oldTile.transform.position.x,

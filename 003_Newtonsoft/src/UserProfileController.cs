@@ -56,6 +56,7 @@ public partial class UserProfileController : UIBehaviour {
     public int SelectedDifficulty { get; set; }
 
     private UserProfileWindowState _profileControllerState;
+    private bool _ageListenersAdded;
 
     /// <summary>
     /// This is the manager's live dictionary, so changes made by the manager show up here at once.
@@ -313,7 +314,9 @@ public partial class UserProfileController : UIBehaviour {
         // Cleared so a fresh choice must be made; ConfirmAgeButton depends on a toggle being on.
         Age6To8.isOn = Age9To11.isOn = Age12Plus.isOn = false;
 
-        // Listeners are added on every open and never removed, so they pile up across opens.
+        // Listeners are added on the first open only, so they never pile up across opens.
+        if (_ageListenersAdded) return;
+        _ageListenersAdded = true;
         Age6To8.onValueChanged.AddListener(
             delegate(bool b) {
                 AgeToggelPressed(b,0);

@@ -81,6 +81,8 @@ namespace BoxIsland.Manager
 		{
 			_currentLevel = levelSelected;
 			_levelStartTime = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+			// Flags left by a level that never ended are dropped.
+			_isLevelUnfinished = _isLevelNotFullySolved = false;
 
 			//Need to send time window since total level
 			if (Managers.UserProfileManager.GetStarsForLevel (levelSelected) == 0) 

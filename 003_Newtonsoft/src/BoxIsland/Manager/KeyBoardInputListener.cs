@@ -33,7 +33,7 @@ namespace BoxIsland.Manager
 			// With no subscribers, the keys are not polled.
 			if (KeyPressed == null)
 				return;
-			foreach (var key in _keysToMonitor) 
+			foreach (var key in _keysToMonitor.ToArray()) 
 			{
 				if(Input.GetKeyDown(key))
 					KeyPressed(key);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -261,8 +262,8 @@ namespace BoxIsland.Manager
         }
 
         /// <summary>
-        /// Only languages the game supports map to themselves; all others, including the Chinese
-        /// Simplified and Traditional variants, fall back to English.
+        /// Only languages the game supports map to themselves, the Chinese Simplified and
+        /// Traditional variants to Chinese; all others fall back to English.
         /// </summary>
         private static Language GetSystemLanguage()
         {
@@ -283,9 +284,9 @@ namespace BoxIsland.Manager
                 case SystemLanguage.Chinese:
                     return global::Language.Chinese;
                 case SystemLanguage.ChineseSimplified:
-                    return global::Language.English;
+                    return global::Language.Chinese;
                 case SystemLanguage.ChineseTraditional:
-                    return global::Language.English;
+                    return global::Language.Chinese;
                 case SystemLanguage.Czech:
                     return global::Language.Czech;
                 case SystemLanguage.Danish:
@@ -395,9 +396,8 @@ namespace BoxIsland.Manager
         public void SetIsDownScaleResoultionFor(EnvironmentType environment, bool value)
         {
             PlayerPrefs.SetInt("DownScaleResoultionFor" + environment, (value ? 1 : 0));
-            // The shared flag reflects only the latest call: turning downscale off for one
-            // environment clears it even if others are still downscaled.
-            PlayerPrefs.SetInt("HasDownScaledForAnyEvnironment", (value ? 1 : 0));
+            // The shared flag stays set while any environment is still downscaled.
+            PlayerPrefs.SetInt("HasDownScaledForAnyEvnironment", (Radiant.Core.Utils.EnumValues<EnvironmentType>().Any(GetIsDownScaleResoultionFor) ? 1 : 0));
         }
 
         public bool HasDownScaledForAnyEvnironment()
