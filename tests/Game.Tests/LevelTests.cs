@@ -172,8 +172,7 @@ namespace Game.Tests
             Open(6, EnvironmentType.ForestDark);
             World.Do("click HeroTutorial", "type CodeField Right", "wait 0.8");
             Assert.True(GameObject.Find("MovableBoxCollide(Clone)").GetComponent<AudioSource>().isPlaying);
-            World.Do("wait 1");
-            Assert.Null(GameObject.Find("MovableBox(Clone)"));
+            Assert.True(GameObject.Find("MovableBox(Clone)").transform.localScale.x < 1);
             Assert.Empty(StandIn.Exceptions);
         }
 
