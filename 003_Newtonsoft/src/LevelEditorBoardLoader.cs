@@ -53,9 +53,9 @@ public class LevelEditorBoardLoader : MonoBehaviour {
             boardSelector.transform.SetParent(BoardList, false);
             boardSelector.GetComponentInChildren<Text>().text = selectedLevel.LevelPackName + " " + selectedLevel.Name;
 
-            // Key is pack name plus board name with no separator, lowercased and without
-            // underscores and spaces as the query, so "pack1 board" matches pack "Pack1", board "Board".
-            fileNames[(selectedLevel.LevelPackName + selectedLevel.Name).ToLower().Replace("_", string.Empty).Replace(" ", string.Empty)] = boardSelector;
+            // Key is pack name plus board name with no separator, in the query's form, so
+            // "pack1 board" matches pack "Pack1", board "Board".
+            fileNames[SearchForm(selectedLevel.LevelPackName + selectedLevel.Name)] = boardSelector;
 
         }
 	}
@@ -87,11 +87,18 @@ public class LevelEditorBoardLoader : MonoBehaviour {
         loadBoards();
 	}
 
+    /// <summary>
+    /// Lowercased, with underscores and spaces stripped, so keys and queries compare alike.
+    /// </summary>
+    private static string SearchForm(string text)
+    {
+        return text.ToLower().Trim().Replace("_", string.Empty).Replace(" ",  string.Empty);
+    }
+
     public void FilterBoardList(string queryString)
     {
-        // Underscores and spaces are stripped so the query matches the key format; an empty query
-        // matches and shows every board.
-        queryString = queryString.ToLower().Trim().Replace("_", string.Empty).Replace(" ",  string.Empty);
+        // The query takes the key's form; an empty query matches and shows every board.
+        queryString = SearchForm(queryString);
 
         foreach(KeyValuePair<string, Toggle> boards in fileNames)
         {
