@@ -212,7 +212,7 @@ public abstract class AWorldMapController : UIBehaviour
             {
                 var between = LevelButtons[forward ? _hiroMovingFromlevel : _hiroMovingFromlevel - 1];
                 _hiroMovingFromlevel += forward ? 1 : -1;
-                _currentWaypoint = GetWaypointsPosition(between).Count() - _currentWaypoint + 1;
+                _currentWaypoint = between.Waypoints.Count() - _currentWaypoint + 1;
             }
             _hiroMovingToLevel = level.LevelNumber;
             SwitchSelectedLevel(level);

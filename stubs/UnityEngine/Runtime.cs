@@ -10,12 +10,13 @@ namespace UnityEngine
     public static class Time
     {
         internal static float s_levelLoadTime;
+        static readonly System.Diagnostics.Stopwatch s_clock = System.Diagnostics.Stopwatch.StartNew();
         internal static int frameCount;
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float timeSinceLevelLoad => time - s_levelLoadTime;
-        /// <summary>Real seconds since the process started, as on the device's clock.</summary>
-        public static float realtimeSinceStartup => (float)(DateTime.Now - System.Diagnostics.Process.GetCurrentProcess().StartTime).TotalSeconds;
+        /// <summary>Real seconds since the engine started, as on the device's clock.</summary>
+        public static float realtimeSinceStartup => (float)s_clock.Elapsed.TotalSeconds;
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
         internal static void Advance(float dt) { frameCount++; deltaTime = dt; time += dt; }
