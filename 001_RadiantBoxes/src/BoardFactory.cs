@@ -44,12 +44,12 @@ namespace Radiant.Boxes
 
         public static BoxesGameBoard ParseBoard(string boardStr)
         {
-            // Matches are reversed so the last tile in the text comes first, which makes row z = 0
+            // Matches are reversed so the last tile in the text comes first, which makes row y = 0
             // the bottom line of the layout.
             List<Match> matches = s_lineMatcher.Matches(boardStr).Cast<Match>().Reverse().ToList();
             // The board is taken to be square: 25 tiles give a 5 x 5 board. Tiles beyond
-            // wallHeight squared are ignored, so 26 tiles also give 5 x 5.
-            int wallHeight = (int)Math.Sqrt(matches.Count);
+            // boardSize squared are ignored, so 26 tiles also give 5 x 5.
+            int boardSize = (int)Math.Sqrt(matches.Count);
 
             Location characterLoc = null;
             var boardObjects = new Dictionary<Location, ABoxesBoardObject>();
@@ -57,20 +57,20 @@ namespace Radiant.Boxes
             var playerTargets = new List<Location>();
             bool heroCreated = false;
 
-            for (int z = 0; z < wallHeight; z++)
+            for (int y = 0; y < boardSize; y++)
             {
-                for (int y = 0; y < wallHeight; y++)
+                for (int x = 0; x < boardSize; x++)
                 {
-                    var loc = new Location(y, z);
-                    // Because the list is reversed, column y is counted back from the end of the
-                    // reversed row. On a 5 x 5 board, tile (y 0, z 0) reads index 4.
-                    string tile = matches[(z * wallHeight) + (wallHeight - 1 - y)].Groups["tile"].Value;
+                    var loc = new Location(x, y);
+                    // Because the list is reversed, column x is counted back from the end of the
+                    // reversed row. On a 5 x 5 board, tile (x 0, y 0) reads index 4.
+                    string tile = matches[(y * boardSize) + (boardSize - 1 - x)].Groups["tile"].Value;
 
                     // A tile may stack several codes, such as "P*" for the hero standing on a
                     // target. Characters outside this pattern are skipped.
-                    IEnumerable<Match> matchesTest = Regex.Matches(tile, @"E([0-9][ESNW])?|\.|X|D|V|\*|Y|B|R|G|P|#").Cast<Match>();
+                    IEnumerable<Match> codeMatches = Regex.Matches(tile, @"E([0-9][ESNW])?|\.|X|D|V|\*|Y|B|R|G|P|#").Cast<Match>();
                     IEnumerable<string> objects =
-                        matchesTest.Where(value => value.Success).Select(value => value.Value);
+                        codeMatches.Where(value => value.Success).Select(value => value.Value);
                     foreach (string token in objects)
                     {
                         if (token.StartsWith("E"))
@@ -161,7 +161,7 @@ namespace Radiant.Boxes
                 }
             }
 
-            var board = new BoxesGameBoard(wallHeight, wallHeight, false, false, characterLoc, playerTargets, 0,
+            var board = new BoxesGameBoard(boardSize, boardSize, false, false, characterLoc, playerTargets, 0,
                                                         boardObjects, specialTiles);
 
             return board;

@@ -55,11 +55,11 @@ namespace Radiant.Boxes
             if (node == null) return "";
 
             var simpleActionNode = node as SimpleActionNode<BoxesGameBoard, SimpleAction, ABoxesAction>;
-            var multipleActionNode1 =
+            var repeatTimesNode =
                 node as TwoBranchNode<BoxesGameBoard, RepeatTimesAction, ABoxesAction>;
-            var multipleActionNode2 =
+            var repeatUntilNode =
                 node as TwoBranchNode<BoxesGameBoard, RepeatUntilAction, ABoxesAction>;
-            var multipleActionNode3 =
+            var ifNode =
                 node as TwoBranchNode<BoxesGameBoard, IfAction, ABoxesAction>;
 
             // Builds a string of `indent` spaces, e.g. indent 8 gives eight spaces.
@@ -72,39 +72,39 @@ namespace Radiant.Boxes
                 // at the same indent.
                 return levelIndent + node.Action.Name + "();" + (!string.IsNullOrEmpty(inside) ? "\n" + inside : "");
             }
-            else if (multipleActionNode1 != null)
+            else if (repeatTimesNode != null)
             {
-                var insideBrach = DisplayTreeNode(multipleActionNode1.InsideBranch, indent + 4);
-                var outsideBrach = DisplayTreeNode(multipleActionNode1.OutsideBranch, indent + 4);
-                var repeatTimes = multipleActionNode1.Action.RepeatCount;
+                var insideBrach = DisplayTreeNode(repeatTimesNode.InsideBranch, indent + 4);
+                var outsideBrach = DisplayTreeNode(repeatTimesNode.OutsideBranch, indent + 4);
+                var repeatTimes = repeatTimesNode.Action.RepeatCount;
                 // The verbatim string keeps its literal newlines and the leading whitespace of the
                 // source lines, and {{ }} print single braces.
-                return $@"{levelIndent}{multipleActionNode1.Action.Name} ({repeatTimes})
+                return $@"{levelIndent}{repeatTimesNode.Action.Name} ({repeatTimes})
         {levelIndent}{{
         {insideBrach}
         {levelIndent}}}
         {outsideBrach}";
             }
-            else if (multipleActionNode2 != null)
+            else if (repeatUntilNode != null)
             {
-                var insideBrach = DisplayTreeNode(multipleActionNode2.InsideBranch, indent + 4);
-                var outsideBrach = DisplayTreeNode(multipleActionNode2.OutsideBranch, indent + 4);
-                var condition = multipleActionNode2.Action.Condition.CodeRepresentation;
-                return $@"{levelIndent}{multipleActionNode2.Action.Name} ({condition})
+                var insideBrach = DisplayTreeNode(repeatUntilNode.InsideBranch, indent + 4);
+                var outsideBrach = DisplayTreeNode(repeatUntilNode.OutsideBranch, indent + 4);
+                var condition = repeatUntilNode.Action.Condition.CodeRepresentation;
+                return $@"{levelIndent}{repeatUntilNode.Action.Name} ({condition})
         {levelIndent}{{
         {insideBrach}
         {levelIndent}}}
         {outsideBrach}";
             }
-            else if (multipleActionNode3 != null)
+            else if (ifNode != null)
             {
-                var insideBrach = DisplayTreeNode(multipleActionNode3.InsideBranch, indent + 4);
-                var outsideBrach = DisplayTreeNode(multipleActionNode3.OutsideBranch, indent + 4);
+                var insideBrach = DisplayTreeNode(ifNode.InsideBranch, indent + 4);
+                var outsideBrach = DisplayTreeNode(ifNode.OutsideBranch, indent + 4);
                 return string.Format(@"{0}{1} ({2})
         {0}{{
         {3}
         {0}}}
-        {4}", levelIndent, multipleActionNode3.Action.Name, multipleActionNode3.Action.Condition.CodeRepresentation,
+        {4}", levelIndent, ifNode.Action.Name, ifNode.Action.Condition.CodeRepresentation,
                     insideBrach, outsideBrach);
             }
             else
@@ -123,35 +123,35 @@ namespace Radiant.Boxes
             if (node == null) return "";
 
             var simpleActionNode = node as SimpleActionNode<BoxesGameBoard, SimpleAction, ABoxesAction>;
-            var multiActionNode1 = node as TwoBranchNode<BoxesGameBoard, RepeatTimesAction, ABoxesAction>;
-            var multiActionNode2 = node as TwoBranchNode<BoxesGameBoard, RepeatUntilAction, ABoxesAction>;
-            var multiActionNode3 = node as TwoBranchNode<BoxesGameBoard, IfAction, ABoxesAction>;
+            var repeatTimesNode = node as TwoBranchNode<BoxesGameBoard, RepeatTimesAction, ABoxesAction>;
+            var repeatUntilNode = node as TwoBranchNode<BoxesGameBoard, RepeatUntilAction, ABoxesAction>;
+            var ifNode = node as TwoBranchNode<BoxesGameBoard, IfAction, ABoxesAction>;
 
             if (simpleActionNode != null)
             {
                 var inside = DisplayCompactActionTree(simpleActionNode.NextNode);
                 return node.Action.Name + (!String.IsNullOrEmpty(inside) ? " " + inside : "");
             }
-            else if (multiActionNode1 != null)
+            else if (repeatTimesNode != null)
             {
-                var insideBrach = DisplayCompactActionTree(multiActionNode1.InsideBranch);
-                var outsideBrach = DisplayCompactActionTree(multiActionNode1.OutsideBranch);
-                var repeatTimes = multiActionNode1.Action.RepeatCount;
-                return string.Format(@"{0}({1}){{{2}}}{3}", multiActionNode1.Action.Name, repeatTimes, insideBrach,
+                var insideBrach = DisplayCompactActionTree(repeatTimesNode.InsideBranch);
+                var outsideBrach = DisplayCompactActionTree(repeatTimesNode.OutsideBranch);
+                var repeatTimes = repeatTimesNode.Action.RepeatCount;
+                return string.Format(@"{0}({1}){{{2}}}{3}", repeatTimesNode.Action.Name, repeatTimes, insideBrach,
                     outsideBrach);
             }
-            else if (multiActionNode2 != null)
+            else if (repeatUntilNode != null)
             {
-                var insideBrach = DisplayCompactActionTree(multiActionNode2.InsideBranch);
-                var outsideBrach = DisplayCompactActionTree(multiActionNode2.OutsideBranch);
-                var condition = multiActionNode2.Action.Condition.Name;
-                return string.Format(@"{0}({1}){{{2}}}{3}", multiActionNode2.Action.Name, condition, insideBrach,
+                var insideBrach = DisplayCompactActionTree(repeatUntilNode.InsideBranch);
+                var outsideBrach = DisplayCompactActionTree(repeatUntilNode.OutsideBranch);
+                var condition = repeatUntilNode.Action.Condition.Name;
+                return string.Format(@"{0}({1}){{{2}}}{3}", repeatUntilNode.Action.Name, condition, insideBrach,
                     outsideBrach);
             }
-            else if (multiActionNode3 != null)
+            else if (ifNode != null)
             {
-                return string.Format(@"{0}({1}){{{2}}}{3}", multiActionNode3.Action.Name, multiActionNode3.Action.Condition.Name,
-                    DisplayCompactActionTree(multiActionNode3.InsideBranch), DisplayCompactActionTree(multiActionNode3.OutsideBranch));
+                return string.Format(@"{0}({1}){{{2}}}{3}", ifNode.Action.Name, ifNode.Action.Condition.Name,
+                    DisplayCompactActionTree(ifNode.InsideBranch), DisplayCompactActionTree(ifNode.OutsideBranch));
             }
             else
             {

@@ -188,13 +188,13 @@ namespace Radiant.Boxes
         /// </summary>
         public HashSet<Location> AllEnemyCoveredTiles()
         {
-            var boardObjectToUpdate = BoardObjects
+            var enemies = BoardObjects
                 .Where(boardObject => boardObject.Value is Enemy)
                 .Select(boardObject => new { Location = boardObject.Key, Enemy = boardObject.Value as Enemy });
 
             HashSet<Location> coveredTileLocations = new HashSet<Location>();
 
-            foreach (var enemyLocation in boardObjectToUpdate)
+            foreach (var enemyLocation in enemies)
             {
                 coveredTileLocations.Add(enemyLocation.Location);
 
