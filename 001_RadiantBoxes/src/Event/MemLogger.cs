@@ -13,7 +13,7 @@ namespace Radiant.Boxes.Event
         {
             LoggingDescription = "Logs to memory. When the program terminates the log is lost.";
         }
-        private static volatile MemLogger _instance;
+        private static volatile MemLogger s_instance;
         private Object _locker = new Object();
         private static object s_syncRoot = new Object();
 
@@ -25,15 +25,15 @@ namespace Radiant.Boxes.Event
         {
             get
             {
-                if (_instance == null)
+                if (s_instance == null)
                 {
                     lock (s_syncRoot)
                     {
-                        if (_instance == null)
-                            _instance = new MemLogger();
+                        if (s_instance == null)
+                            s_instance = new MemLogger();
                     }
                 }
-                return _instance;
+                return s_instance;
             }
         }
 
