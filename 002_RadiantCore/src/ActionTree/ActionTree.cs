@@ -35,7 +35,7 @@ namespace Radiant.Core.ActionTree
         }
 
         public ActionTree(IActionTreeNode<TState, TActionRoot> root) {
-            Root = root == null ? null : root;
+            Root = root;
         }
 
         /// <summary>

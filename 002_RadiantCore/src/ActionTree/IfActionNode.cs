@@ -25,7 +25,7 @@ namespace Radiant.Core.ActionTree
         {
             // Past depth 30 the node does nothing. Depth grows for the continuation as well as the
             // true branch, so long chains are also cut off.
-            if (depth > 30) {
+            if (depth > MAX_DEPTH) {
                 return gameState;
             }
 

@@ -29,7 +29,7 @@ namespace Radiant.Core.ActionTree
 
         public override TState Perform(TState gameState, int depth, ContinueChecker<TState> continueCallback)
         {
-            if (depth > 30)
+            if (depth > MAX_DEPTH)
                 return gameState;
 
             if (InsideBranch != null) {                

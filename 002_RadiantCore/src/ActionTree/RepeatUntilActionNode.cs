@@ -32,7 +32,7 @@ namespace Radiant.Core.ActionTree
         /// </summary>
         public override TState Perform(TState gameState, int depth, ContinueChecker<TState> continueCallback)
         {
-            if (depth > 30) return gameState;
+            if (depth > MAX_DEPTH) return gameState;
 
             // Copies the handler once so every notification in this call uses the same delegate.
             var onPerform = OnPerform;

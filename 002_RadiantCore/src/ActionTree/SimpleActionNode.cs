@@ -38,7 +38,7 @@ namespace Radiant.Core.ActionTree
         {
             // Same depth limit as the other nodes, so a long chain returns its state unchanged
             // past depth 30.
-            if (depth > 30) return gameState;
+            if (depth > MAX_DEPTH) return gameState;
             if (gameState.IsGameOver) return gameState;
 
             var newState = Action.Perform(gameState);
