@@ -553,8 +553,7 @@ public abstract class AToken : UIBehaviour, IPointerClickHandler, IPointerDownHa
 
     protected virtual IEnumerable<IPlacement> GetClosestPlacements()
     {
-        IEnumerable<IPlacement> results = TokenPoolController.AllPlacements;
-        return from p in results
+        return from p in TokenPoolController.AllPlacements
                where p.RectTransform.gameObject.activeInHierarchy
                                                 && p.AllowTokensToAttach
                                                 && !p.Parent.GetRootToken().BeingDragged

@@ -70,8 +70,8 @@ public class ATokenSpawner : UIBehaviour, IDragHandler, IBeginDragHandler, IPoin
 
     void UpdateCounterText()
     {
-        var ds = MaxSpawnCount - SpawnedTokenCount;
-        this._counterText.text = ds.ToString();
+        var remainingCount = MaxSpawnCount - SpawnedTokenCount;
+        this._counterText.text = remainingCount.ToString();
     }
 
     public void OnDrag(PointerEventData eventData)

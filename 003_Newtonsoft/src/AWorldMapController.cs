@@ -91,14 +91,14 @@ public abstract class AWorldMapController : UIBehaviour
     {
         // A 10-second fixed step means physics and FixedUpdate run at most once per 10 seconds on
         // this screen.
-        Time.fixedDeltaTime = 10.0f;
+        Time.fixedDeltaTime = SceneController.FIXED_TIMESTEP_FOR_NO_PHYSICS;
         _worldMapScrollRect = GetComponent<ScrollRect>();
         _playerJumpAnimator = PlayerJump.GetComponent<Animator>();
     }
 
     protected override void Start()
     {
-        Time.fixedDeltaTime = 10.0f;
+        Time.fixedDeltaTime = SceneController.FIXED_TIMESTEP_FOR_NO_PHYSICS;
         SoundController.PlaySong(SoundController.SongType.WorldMap);
         SoundController.SetDefaultVolume();
         // Sorted so that LevelButtons[n - 1] is level n. The index math in this class needs level
@@ -146,24 +146,24 @@ public abstract class AWorldMapController : UIBehaviour
         }
 
         int curLoc = SelectedLevel.LevelNumber;
-        bool isBothDirectionTheSame = curLoc > destiantion;
+        bool isMovingBackward = curLoc > destiantion;
         // Levels between the current one and the destination (both ends included) that are off
         // screen. They are ordered from the current level toward the destination, and the current
         // level comes first because it is known to be invisible here.
         IEnumerable<ILevelButton> currentlyInvisible = LevelButtons.OrderBy(btn => btn.LevelNumber).Where(btn => btn.LevelNumber <= Mathf.Max(destiantion, curLoc) && btn.LevelNumber >= Mathf.Min(destiantion, curLoc) && !btn.VisibleOnScreen);
-        if (isBothDirectionTheSame)
+        if (isMovingBackward)
         {
             currentlyInvisible = currentlyInvisible.Reverse();
         }
 
-        ILevelButton finalRemove = currentlyInvisible.FirstOrDefault();
+        ILevelButton farthestHiddenLevel = currentlyInvisible.FirstOrDefault();
         // Walk only the unbroken run of consecutive off-screen levels. The character is placed at
         // the last one, so the hops that can't be seen are skipped.
         foreach(var bt in currentlyInvisible.Skip(1))
         {
-            if (bt.LevelNumber + 1 == finalRemove.LevelNumber || bt.LevelNumber - 1 == finalRemove.LevelNumber)
+            if (bt.LevelNumber + 1 == farthestHiddenLevel.LevelNumber || bt.LevelNumber - 1 == farthestHiddenLevel.LevelNumber)
             {
-                finalRemove = bt;
+                farthestHiddenLevel = bt;
             }
             else
             {
@@ -171,11 +171,11 @@ public abstract class AWorldMapController : UIBehaviour
             }
         }
 
-        if (finalRemove != null)
+        if (farthestHiddenLevel != null)
         {
-            Vector3 newPosition = finalRemove.RectTransform.localPosition + finalRemove.CharacterAnchor.transform.localPosition;
+            Vector3 newPosition = farthestHiddenLevel.RectTransform.localPosition + farthestHiddenLevel.CharacterAnchor.transform.localPosition;
             PlayerCharacter.localPosition = newPosition;
-            SwitchSelectedLevel(finalRemove);
+            SwitchSelectedLevel(farthestHiddenLevel);
         }
     }
 
@@ -241,9 +241,9 @@ public abstract class AWorldMapController : UIBehaviour
 
         // If the distance between the levels is too big, the character will appear to move by teleportation so we re-calc the anim time and speed
         float waypointLen = path.Length;
-        float timeForEachJump = waypointLen * CHARACTER_JUMP_ANIM_TIME;
+        float totalJumpTime = waypointLen * CHARACTER_JUMP_ANIM_TIME;
         float modifiedCharacterAnimationSpeed = 1f;
-        if (timeForEachJump > CHARACTER_MOVE_MAX_TIME)
+        if (totalJumpTime > CHARACTER_MOVE_MAX_TIME)
         {
             // Worked example: a 4-point path gives 4 × 0.28 = 1.12s, which is over 0.5s, so the
             // speed is 0.28 / (0.5 / 4) = 2.24. Each hop then takes 0.28 / 2.24 = 0.125s, and the

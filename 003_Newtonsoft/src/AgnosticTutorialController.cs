@@ -349,8 +349,7 @@ public class AgnosticTutorialController : MonoBehaviour, IPointerClickHandler, I
                 if (spawner.TokenType == diff.Correct.Type)
                 {
                     spawner.AllowTokenSpawning = true;
-                    ATokenSpawner correctspawner = spawner;
-                    StartCoroutine(Utils.Wait(0.4f, () => { StartTokenSpawn(correctspawner, diff.Placement); }));
+                    StartCoroutine(Utils.Wait(0.4f, () => { StartTokenSpawn(spawner, diff.Placement); }));
                 }
                 else
                 {
@@ -386,9 +385,9 @@ public class AgnosticTutorialController : MonoBehaviour, IPointerClickHandler, I
         TweenFingerClick(PlayButtonPointHandFinger.gameObject, "PlayPress", _finger_up_rot);
     }
 
-    public void StartColorHand(ColorButton rt)
+    public void StartColorHand(ColorButton colorButton)
     {
-        _condition = rt;
+        _condition = colorButton;
 
         RectTransform cond_rt = (RectTransform)_condition.transform;
         ColorHand.transform.position = cond_rt.position.ToVector2() + _colorOffest;
@@ -438,8 +437,8 @@ public class AgnosticTutorialController : MonoBehaviour, IPointerClickHandler, I
         DragHand.gameObject.SetActive(true);
         DragHandFinger.transform.localEulerAngles = _finger_up_rot;
 
-        Vector2 deltapos = _spawner.transform.position.ToVector2();
-        DragHand.transform.position = deltapos;
+        Vector2 spawnerPosition = _spawner.transform.position.ToVector2();
+        DragHand.transform.position = spawnerPosition;
 
         StartTokenPress();
     }
@@ -479,10 +478,10 @@ public class AgnosticTutorialController : MonoBehaviour, IPointerClickHandler, I
         // The placement is opened here only to measure where the token will land, then closed
         // again. The hand's destination is the placement position plus half the token size.
         _placement.OpenPlacement(_token, true);
-        Vector2 deltapos = _placement.RectTransform.position.ToVector2() + GetRectCenter(_token.rectTransform);
+        Vector2 dropPosition = _placement.RectTransform.position.ToVector2() + GetRectCenter(_token.rectTransform);
 
-        Vector2 deltaspawner = _spawner.transform.position.ToVector2();
-        DragHand.transform.position = deltaspawner;
+        Vector2 spawnerPosition = _spawner.transform.position.ToVector2();
+        DragHand.transform.position = spawnerPosition;
 
         _placement.ClosePlacement(true);
         // The token stays hidden and the slot closed for the first 0.3 s of the 0.75 s move. Then
@@ -499,7 +498,7 @@ public class AgnosticTutorialController : MonoBehaviour, IPointerClickHandler, I
         ));
 
         iTween.MoveTo(DragHand.gameObject, iTween.Hash(
-            "position", new Vector3(deltapos.x, deltapos.y),
+            "position", new Vector3(dropPosition.x, dropPosition.y),
             "time", FINGER_DRAG_TIME,
             "oncomplete", "StartTokenRelease",
             "oncompletetarget", this.gameObject,

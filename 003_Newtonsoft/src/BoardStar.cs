@@ -124,7 +124,7 @@ public class BoardStar : MonoBehaviour
             }
             else
             {
-                iTween.MoveTo(gameObject, new Vector3(starPos.x, starPos.y, starPos.z), ELEVATION_TIME);
+                iTween.MoveTo(gameObject, starPos, ELEVATION_TIME);
             }
         }
     }

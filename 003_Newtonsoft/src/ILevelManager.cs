@@ -24,7 +24,7 @@ public interface ILevelManager
     /// <summary>
     /// Takes the buttons as an array, so callers pass the whole set at once.
     /// </summary>
-    int GetHighestReachableLevel(ILevelButton[] _levelButtons);
+    int GetHighestReachableLevel(ILevelButton[] levelButtons);
     bool HasFinishedGame { get; }
     void MoveBoardToCenter(GameObject gameBoard, int boardHeight, int boardWidth);
 }

@@ -105,7 +105,7 @@ public class ResultContainer : MonoBehaviour
 		SoundController.SetDefaultVolume();
 		// In the BoxIsland edition, before level 6 is unlocked, the selection jumps to the newest
 		// unlocked level before going back to the map.
-		if(Managers.UserProfileManager.UnlockedLevel < 6 && Managers.GameEditionManager.ActiveEdition == GameEdition.BoxIsland)
+		if(Managers.UserProfileManager.UnlockedLevel < SceneController.WORLDMAP_ENABLE_ON_LEVEL && Managers.GameEditionManager.ActiveEdition == GameEdition.BoxIsland)
         {
 			Managers.UserProfileManager.SelectedLevel = Managers.UserProfileManager.UnlockedLevel;
 		}

@@ -39,7 +39,7 @@ namespace Assets.Code {
                     // In a level scene, BoxIsland edition players below unlocked level 6 go to the
                     // main menu rather than the world map.
                     if (Application.loadedLevelName.Contains("LevelScene")) {
-                        if (GameEditionManager.ActiveEdition == GameEdition.BoxIsland && UserProfileManager.UnlockedLevel < 6) {
+                        if (GameEditionManager.ActiveEdition == GameEdition.BoxIsland && UserProfileManager.UnlockedLevel < SceneController.WORLDMAP_ENABLE_ON_LEVEL) {
                             SceneController.LoadMainMenu();
                         }
                         else {

@@ -140,11 +140,11 @@ namespace BoxIsland.Manager
 			MoveBoardToCenter (boardNode, gameBoard.BoardHeight, gameBoard.BoardWidth);
 
 			// Setup tokens
-			var start = levelInfo.ToolBoxSetup.ToDictionary(i => i.Key, i => i.Value);
-			TokenPoolController.SetupPool(start);
+			var toolboxSetup = levelInfo.ToolBoxSetup.ToDictionary(i => i.Key, i => i.Value);
+			TokenPoolController.SetupPool(toolboxSetup);
 
 			// Setup the toolbox 
-			UIController.SetupToolbox (start);
+			UIController.SetupToolbox (toolboxSetup);
 
 			return gameBoard;
 		}
@@ -155,9 +155,9 @@ namespace BoxIsland.Manager
 		/// The early break relies on the buttons being ordered by LevelNumber. The result is the
 		/// level before the first waypoint that cannot be crossed.
 		/// </summary>
-		public int GetHighestReachableLevel(ILevelButton[] _levelButtons)
+		public int GetHighestReachableLevel(ILevelButton[] levelButtons)
 		{
-			foreach(var levelButton in _levelButtons)
+			foreach(var levelButton in levelButtons)
 			{
 				if(levelButton.LevelNumber > Managers.UserProfileManager.UnlockedLevel)
 					break;

@@ -52,10 +52,9 @@ namespace BoxIsland.Manager
 
         private void CallHandler<T>(APIResponseWrapper<T> response, Action<bool, APIResponse> onComplete)
         {
-            var handler = onComplete;
-            if (handler != null)
+            if (onComplete != null)
             {
-                handler(response.Success, response.GetErrorOrResult());
+                onComplete(response.Success, response.GetErrorOrResult());
             }
         }
 
@@ -208,15 +207,14 @@ namespace BoxIsland.Manager
         /// </summary>
         public IEnumerator FlushEventQueue(Action onComplete)
         {
-            var handler = onComplete;
             var user_response = new APIResponseWrapper<UserResult>();
             yield return GetUserID(user_response);
             if (!user_response.Success) // If unable to gather credentials
             {
                 Debug.Log("Failed, unable to fetch valid credentials");
-                if (handler != null)
+                if (onComplete != null)
                 {
-                    handler();
+                    onComplete();
                 }
                 yield break;
             }
@@ -242,9 +240,9 @@ namespace BoxIsland.Manager
                 EventQueue.EventPop();
                 ev = EventQueue.EventPeek();
             }
-            if (handler != null)
+            if (onComplete != null)
             {
-                handler();
+                onComplete();
             }
         }
 

@@ -125,28 +125,28 @@ namespace Assets.Code.StressTest
         private void WorldMapLoaded()
         {
             var islands = FindObjectOfType<BoxIslandWorldMap>();
-            var scrollBar = islands.GetComponent<ScrollRect>();
+            var scrollRect = islands.GetComponent<ScrollRect>();
             var bottom = islands.LevelButtons.First().RectTransform;
             var top = islands.LevelButtons.Last().RectTransform;
 
             // Both tweens write the position through this callback, so they must not overlap or
             // they would fight over the scroll value.
             System.Action<float> updateCallback = (float newPos) => {
-                scrollBar.verticalNormalizedPosition = newPos;
+                scrollRect.verticalNormalizedPosition = newPos;
             };
 
             // The two tweens run on one object: the first scrolls from the last level button to
             // the first over 6 seconds; the second starts at 8 seconds, leaving a 2 second pause,
             // and scrolls back, ending at 14 seconds, inside the 15 second section.
-            iTween.ValueTo(scrollBar.gameObject, iTween.Hash(
-                "from", scrollBar.GetCenterVectorForItem(top).y,
-                "to", scrollBar.GetCenterVectorForItem(bottom).y,
+            iTween.ValueTo(scrollRect.gameObject, iTween.Hash(
+                "from", scrollRect.GetCenterVectorForItem(top).y,
+                "to", scrollRect.GetCenterVectorForItem(bottom).y,
                 "time", 6f,                
                 "onupdate", updateCallback
                 ));
-            iTween.ValueTo(scrollBar.gameObject, iTween.Hash(
-                "from", scrollBar.GetCenterVectorForItem(bottom).y,
-                "to", scrollBar.GetCenterVectorForItem(top).y,
+            iTween.ValueTo(scrollRect.gameObject, iTween.Hash(
+                "from", scrollRect.GetCenterVectorForItem(bottom).y,
+                "to", scrollRect.GetCenterVectorForItem(top).y,
                 "time", 6f, "delay", 8f,
                 "onupdate", updateCallback
                 ));
