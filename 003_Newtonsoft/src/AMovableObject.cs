@@ -50,7 +50,7 @@ public abstract class AMovableObject<TBoardObject> : UnityBoardObject<TBoardObje
         MoveIntoEmpty(location, direction, moveTime);
     }
 
-    protected abstract void PushMovableObject(IMovableObject obj, Location location, Direction direction, float time);
+    protected abstract void PushMovableObject(IMovableObject movableObject, Location location, Direction direction, float time);
     protected abstract void MoveIntoEmpty(Location location, Direction direction, float time);
 
     /// <summary>

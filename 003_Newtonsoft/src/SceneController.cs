@@ -42,7 +42,7 @@ public class SceneController : MonoBehaviour
         {
             if (s_instance == null)
             {
-                var go = Instantiate(Resources.Load<GameObject>("SceneController")) as GameObject;
+                var go = Instantiate(Resources.Load<GameObject>("SceneController"));
                 go.name = "SceneController";
                 s_instance = go.GetComponent<SceneController>();
             }
@@ -305,7 +305,7 @@ public class SceneController : MonoBehaviour
 
         if (existsLocaly || _downloadController.IsSuccess)
         {
-            bool success = Handheld.PlayFullScreenMovie(videoPath, Color.black, FullScreenMovieControlMode.CancelOnInput, FullScreenMovieScalingMode.AspectFit);
+            Handheld.PlayFullScreenMovie(videoPath, Color.black, FullScreenMovieControlMode.CancelOnInput, FullScreenMovieScalingMode.AspectFit);
             // There is a one second pause after the movie call before the story is marked as seen
             // and the callback runs.
             yield return new WaitForSeconds(1f);

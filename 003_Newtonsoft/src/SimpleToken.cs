@@ -96,9 +96,9 @@ public class SimpleToken : AToken {
         arrowImg.sprite = info.ArrowImage;
         // The key is built from the enum member's name, so renaming an ActionType member changes
         // which translation is looked up.
-        var text = "Token" + type + "Text";
+        var textKey = "Token" + type + "Text";
         var tooltipText = GetComponentInChildren<Text>();
-        tooltipText.text = LanguageManager.GetTextValue(text);
+        tooltipText.text = LanguageManager.GetTextValue(textKey);
     }
 
     public override void ShowSelectedGlow()

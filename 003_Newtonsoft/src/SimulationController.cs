@@ -77,9 +77,9 @@ public class SimulationController : MonoBehaviour
         get
         {
             // One step behind CurrentGameBoard, e.g. step 1 when _stepIndex is 3.
-            var currentStep = _stepIndex - 2;
-            return (currentStep >= 0)
-                ? _executionSteps[currentStep].GameBoard
+            var previousStep = _stepIndex - 2;
+            return (previousStep >= 0)
+                ? _executionSteps[previousStep].GameBoard
                 : GameController.GameBoard;
         }
     }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the music and the one-shot sounds on two AudioSources of one kept object; the mute
-/// choices are kept in the settings. Clips are placeholders loaded by name from Resources/Sounds.
+/// choices are kept in the settings. Clips are loaded by name from Resources/Sounds.
 /// </summary>
 public static class SoundController
 {

@@ -65,11 +65,11 @@ public class Tile : MonoBehaviour, IPrefabInitializer<TileType>
 
         SpawnTrail();
 
-        SimulationController simulk = GameObject.FindObjectOfType<SimulationController>();
+        SimulationController simulationController = GameObject.FindObjectOfType<SimulationController>();
 
-        if (simulk != null)
+        if (simulationController != null)
         {
-            simulk.OnTileEnter();
+            simulationController.OnTileEnter();
         }
     }
 
@@ -87,23 +87,23 @@ public class Tile : MonoBehaviour, IPrefabInitializer<TileType>
             return;
         }
 
-        var obj = PlaceBoardObject(BoardFactory.PlayerTrail);
-        obj.tag = BoardObjectType.PlayerTrail.ToString();
+        var trailObject = PlaceBoardObject(BoardFactory.PlayerTrail);
+        trailObject.tag = BoardObjectType.PlayerTrail.ToString();
     }
 
     public UnityBoardObject<TBoardObject> PlaceBoardObject<TBoardObject>(TBoardObject boardObject)
         where TBoardObject : ABoxesBoardObject
     {
-        var obj = PrefabRegistry.Instantiate<BoardObjectType, UnityBoardObject<TBoardObject>>(boardObject.Type);
+        var placedObject = PrefabRegistry.Instantiate<BoardObjectType, UnityBoardObject<TBoardObject>>(boardObject.Type);
         // Keeps the prefab's own height and takes the tile's horizontal position.
-        obj.transform.position = new Vector3(transform.position.x, obj.transform.position.y, transform.position.z);
+        placedObject.transform.position = new Vector3(transform.position.x, placedObject.transform.position.y, transform.position.z);
 
         // World position stays true so the placement above survives parenting.
-        obj.transform.SetParent(transform, true);
+        placedObject.transform.SetParent(transform, true);
 
-        obj.Setup(boardObject);
+        placedObject.Setup(boardObject);
 
-        return obj;
+        return placedObject;
     }
 
     public UnityBoardObject OccupingBoardObject()

@@ -85,8 +85,8 @@ public class TrashBin : MonoBehaviour
         // Stops a pending delayed hide, which would otherwise disable the bin just after it
         // reappears.
         StopAllCoroutines();
-        iTween.ScaleTo(_bin, Vector3.one, 0.2f);
-        _trashbinBackground.CrossFadeAlpha(1, 0.2f, false);
+        iTween.ScaleTo(_bin, Vector3.one, FADE_TIME);
+        _trashbinBackground.CrossFadeAlpha(1, FADE_TIME, false);
     }
 
     public void HideTrashBin()

@@ -262,18 +262,18 @@ public class TwoBranchToken : AToken, IConditionalToken
     public override void ShowSelectedGlow()
     {
         base.ShowSelectedGlow();
-        foreach (var coloredImage in SelectionGlowBackgrounds)
+        foreach (var glowBackground in SelectionGlowBackgrounds)
         {
-            coloredImage.CrossFadeAlpha(1f, TOKEN_SELECTION_GLOW_FADE, false);
+            glowBackground.CrossFadeAlpha(1f, TOKEN_SELECTION_GLOW_FADE, false);
         }
     }
 
     public override void HideSelectedGlow()
     {
         base.HideSelectedGlow();
-        foreach (var coloredImage in SelectionGlowBackgrounds)
+        foreach (var glowBackground in SelectionGlowBackgrounds)
         {
-            coloredImage.CrossFadeAlpha(0f, TOKEN_SELECTION_GLOW_FADE, false);
+            glowBackground.CrossFadeAlpha(0f, TOKEN_SELECTION_GLOW_FADE, false);
         }
     }
 }

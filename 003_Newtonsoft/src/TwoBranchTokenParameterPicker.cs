@@ -107,10 +107,10 @@ public class TwoBranchTokenParameterPicker : MonoBehaviour, IPointerClickHandler
             // Stored so HideGlow can tell whether the player picked a different condition.
             _conditionWhenGlowWasShown = _parent.ConditionType;
             _clockwiseGlow.enabled = _counterClockwiseGlow.enabled = true;
-            Sprite temp = GetBackgroundSprite(_parent.ConditionType);
-            if (temp != null)
+            Sprite backgroundSprite = GetBackgroundSprite(_parent.ConditionType);
+            if (backgroundSprite != null)
             {
-                _glowBackground.sprite = temp;
+                _glowBackground.sprite = backgroundSprite;
                 _glowBackground.enabled = true;
             }
             _glowAnimator.SetBool("ShowGlow", true);

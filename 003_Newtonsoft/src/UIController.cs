@@ -88,10 +88,9 @@ public class UIController : MonoBehaviour
 		{
 		    // An aspect of 1.5 or wider counts as 1.5, anything narrower as 4:3. For example
 		    // 1920x1080 is about 1.78, which gives RATIO_1_5.
-		    var aspectRatio = ((Camera.main.aspect >= 1.5f) 
+		    AspectRatio = ((Camera.main.aspect >= 1.5f) 
 		                            ? AspectRatio.RATIO_1_5
 		                            : AspectRatio.RATIO_4_3);
-		    AspectRatio = (AspectRatio)aspectRatio;
 		}
 		else
 		{
@@ -103,12 +102,12 @@ public class UIController : MonoBehaviour
 		{
 			if (SelectedFormFactor == FormFactor.DEBUG)
 			{
-				int a = Screen.width * Screen.width;
-				int b = Screen.height * Screen.height;
+				int widthSquared = Screen.width * Screen.width;
+				int heightSquared = Screen.height * Screen.height;
 
 				// Pixel diagonal divided by dpi gives inches. For example 1920x1080 at 400 dpi is
 				// about 2203 / 400, roughly 5.5 inches, which is a phone.
-				float diagonalSizeInInch = Mathf.Sqrt(a + b) / Screen.dpi;
+				float diagonalSizeInInch = Mathf.Sqrt(widthSquared + heightSquared) / Screen.dpi;
 
 				// Screens under 7 inches count as phones and get the larger token scales.
 				if (diagonalSizeInInch < MAX_PHONE_SCREEN_SIZE)

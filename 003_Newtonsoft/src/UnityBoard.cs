@@ -178,15 +178,15 @@ public static class UnityBoard
                 hero.ShrinkAndDestroy(0, HERO_SCALE_TIME);
             }
             //Place all objects
-            var oldObject = board.BoardObjects[tileLocation];
+            var boardObject = board.BoardObjects[tileLocation];
             var unityObject = gameTile.OccupingBoardObject();
             // An occupant is only rebuilt when its type differs; same-type objects are kept as
             // they are.
-            if (oldObject == null && unityObject == null)
+            if (boardObject == null && unityObject == null)
             {
                 continue;
             }
-            if (oldObject == null)
+            if (boardObject == null)
             {
                 RemoveObjectFromBoard(unityObject);
             }
@@ -194,14 +194,14 @@ public static class UnityBoard
             {
                 if (unityObject == null)
                 {
-                    PlaceObject(oldObject, gameTile);
+                    PlaceObject(boardObject, gameTile);
                 }
                 else
                 {
-                    if (oldObject.Type != unityObject.Type)
+                    if (boardObject.Type != unityObject.Type)
                     {
                         RemoveObjectFromBoard(unityObject);
-                        PlaceObject(oldObject, gameTile);
+                        PlaceObject(boardObject, gameTile);
                     }
                 }
             }
@@ -221,17 +221,17 @@ public static class UnityBoard
 
         // Counts stars per location so several stars on one tile can be spread out, e.g. two stars
         // become offsets +0.25 and -0.25 on x.
-        var pairs = new Dictionary<Location, int>();
+        var starCountByLocation = new Dictionary<Location, int>();
         foreach (var location in board.StarsLocations)
         {
-            if (!pairs.ContainsKey(location))
+            if (!starCountByLocation.ContainsKey(location))
             {
-                pairs.Add(location, 0);
+                starCountByLocation.Add(location, 0);
             }
-            pairs[location]++;
+            starCountByLocation[location]++;
         }
 
-        foreach (var pair in pairs)
+        foreach (var pair in starCountByLocation)
         {
             for (var i = 0; i < pair.Value; i++)
             {
@@ -255,7 +255,7 @@ public static class UnityBoard
                 // Only the first star in a tile gets a shadow, so stacked stars share one.
                 if (i == 0)
                 {
-                    var shadow = Object.Instantiate(star.StarShadowPrefab) as GameObject;
+                    var shadow = Object.Instantiate(star.StarShadowPrefab);
                     // Parenting to the tile first places the shadow in tile-local space;
                     // reparenting to the star keeps that world position.
                     shadow.transform.SetParent(tile.transform, false);

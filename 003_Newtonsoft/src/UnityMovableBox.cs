@@ -26,14 +26,14 @@ public class UnityMovableBox : AMovableObject<MovableBox>
     }
 
 
-    protected override void PushMovableObject(IMovableObject obj, Location location, Direction direction,
+    protected override void PushMovableObject(IMovableObject movableObject, Location location, Direction direction,
         float time)
     {
         var prevLocation = GetComponentInParent<Tile>().Location;
         MoveToLocation(location, time);
         // The pushed object starts slightly after this box, giving a cascading chain of pushes.
         StartCoroutine(Utils.Wait(CASCADE_DELAY, 
-            () => obj.MoveToTile(PushingToLocation(prevLocation, location), direction, time)));
+            () => movableObject.MoveToTile(PushingToLocation(prevLocation, location), direction, time)));
     }
 
 
@@ -71,19 +71,19 @@ public class UnityMovableBox : AMovableObject<MovableBox>
         CheckEnvironments();
 
         // Throws if no texture is listed for the current environment.
-        Texture text = (from t in EnvironmentTextures where t.Environment == EnvironmentController.CurrentEnvironment select t.Texture).First();
-        MeshRenderer _renderer = GetComponentInChildren<MeshRenderer>();
+        Texture texture = (from t in EnvironmentTextures where t.Environment == EnvironmentController.CurrentEnvironment select t.Texture).First();
+        MeshRenderer meshRenderer = GetComponentInChildren<MeshRenderer>();
 
         if(_current_material == null)
         {
             // Copy made once so changing the texture does not alter the shared source material
             // asset.
-            _current_material = (Material)Instantiate(_renderer.sharedMaterial);
+            _current_material = Instantiate(meshRenderer.sharedMaterial);
         }
 
-        _current_material.mainTexture = text;
+        _current_material.mainTexture = texture;
 
-        _renderer.sharedMaterial = _current_material;
+        meshRenderer.sharedMaterial = _current_material;
     }
 
     public void CheckEnvironments()

@@ -76,14 +76,13 @@ public partial class UserProfileController : UIBehaviour {
 
         _avatars = new Dictionary<AvatarType, AvatarButton>();
         foreach (AvatarType avatar in System.Enum.GetValues(typeof(AvatarType))) {
-            var a = avatar;
             // First throws if no button exists for some AvatarType, so every enum value needs a
             // button.
-            var button = AvatarButtons.First(i => i.AvatarType == a);
+            var button = AvatarButtons.First(i => i.AvatarType == avatar);
             button.OnClick = AvatarClicked;
             button.OnSelected = Select;
             button.AvatarName.text = _profiles.ContainsKey(avatar) ? _profiles[avatar] : string.Empty;
-            _avatars.Add(a, button);
+            _avatars.Add(avatar, button);
         }
 
         // Green is selected first; Select returns early if CurrentSelected already equals Green.
