@@ -40,25 +40,25 @@ public class IAPWindow : MainMenuWindow
 		{
 			MessageOverlay.ShowPurchasedAndEmailCollection();
 			MessageOverlay.ExitButton.SetActive(true);
-			Button component = MessageOverlay.ExitButton.GetComponent<Button>();
+			Button exitButton = MessageOverlay.ExitButton.GetComponent<Button>();
 			// Clearing first keeps repeated purchases from stacking extra world-map loads on the
 			// exit button.
-			component.onClick.RemoveAllListeners();
-			component.onClick.AddListener(delegate
+			exitButton.onClick.RemoveAllListeners();
+			exitButton.onClick.AddListener(delegate
 			{
 				SoundController.PlayButtonClick();
 				SceneController.LoadWorldMap();
 			});
-			EmailWindow component2 = MessageOverlay.PurchaseWithEmail.GetComponent<EmailWindow>();
-			component2.OnSuccess = delegate
+			EmailWindow emailWindow = MessageOverlay.PurchaseWithEmail.GetComponent<EmailWindow>();
+			emailWindow.OnSuccess = delegate
 			{
-				StartCoroutine(Utils.Wait(2f, SceneController.LoadWorldMap));
+				StartCoroutine(Utils.Wait(MESSAGE_READ_DELAY, SceneController.LoadWorldMap));
 			};
 		}
 		else
 		{
 			MessageOverlay.ShowPurchased();
-			StartCoroutine(Utils.Wait(2f, SceneController.LoadWorldMap));
+			StartCoroutine(Utils.Wait(MESSAGE_READ_DELAY, SceneController.LoadWorldMap));
 		}
 	}
 
@@ -69,7 +69,7 @@ public class IAPWindow : MainMenuWindow
 		if (_lastTier != Managers.SettingsManager.UnlockedTier)
 		{
 			MessageOverlay.ShowRestored();
-			StartCoroutine(Utils.Wait(2f, SceneController.LoadWorldMap));
+			StartCoroutine(Utils.Wait(MESSAGE_READ_DELAY, SceneController.LoadWorldMap));
 			return;
 		}
 		switch (error)
@@ -100,7 +100,7 @@ public class IAPWindow : MainMenuWindow
 		if (_lastTier != Managers.SettingsManager.UnlockedTier)
 		{
 			MessageOverlay.ShowRestored();
-			StartCoroutine(Utils.Wait(2f, SceneController.LoadWorldMap));
+			StartCoroutine(Utils.Wait(MESSAGE_READ_DELAY, SceneController.LoadWorldMap));
 		}
 		else if (has_restored)
 		{
@@ -121,18 +121,18 @@ public class IAPWindow : MainMenuWindow
 			return;
 		}
 		System.Collections.Generic.Dictionary<IAPLevelTier, string> prices = _purchaser.GetPrices();
-		foreach (System.Collections.Generic.KeyValuePair<IAPLevelTier, string> item in prices)
+		foreach (System.Collections.Generic.KeyValuePair<IAPLevelTier, string> tierPrice in prices)
 		{
-			_tierButtons[item.Key].SetPrice(item.Value);
+			_tierButtons[tierPrice.Key].SetPrice(tierPrice.Value);
 		}
 	}
 
 	public void Awake()
 	{
-		IAPTierButton[] componentsInChildren = GetComponentsInChildren<IAPTierButton>();
+		IAPTierButton[] tierButtons = GetComponentsInChildren<IAPTierButton>();
 		// ToDictionary throws if two child buttons share a tier. SelectTier and OpenWindow index
 		// Tier1 to Tier3 directly, so all three must exist.
-		_tierButtons = componentsInChildren.ToDictionary((IAPTierButton i) => i.Tier);
+		_tierButtons = tierButtons.ToDictionary((IAPTierButton i) => i.Tier);
 		MessageOverlay.Hide();
 		_raycaster = GetComponentInParent<GraphicRaycaster>();
 		_raycaster.enabled = false;
@@ -162,10 +162,9 @@ public class IAPWindow : MainMenuWindow
 		{
 			return false;
 		}
-		System.Array values = System.Enum.GetValues(typeof(EnvironmentType));
-		foreach (EnvironmentType item in values)
+		foreach (EnvironmentType environment in System.Enum.GetValues(typeof(EnvironmentType)))
 		{
-			if (Managers.SettingsManager.HasVariantFor(item) && "sd" == Managers.SettingsManager.GetSelectedVariantFor(item))
+			if (Managers.SettingsManager.HasVariantFor(environment) && "sd" == Managers.SettingsManager.GetSelectedVariantFor(environment))
 			{
 				return false;
 			}
@@ -225,7 +224,7 @@ public class IAPWindow : MainMenuWindow
 		Object.FindObjectOfType<BoxIsland.IAP.IAPController>().InitializePurchasing();
 		// The store state is checked once, after five seconds, and there is no retry. If it is
 		// still not initialized, the window closes when the error is dismissed.
-		StartCoroutine(Utils.Wait(5f, delegate
+		StartCoroutine(Utils.Wait(MAX_WAIT_FOR_INIT, delegate
 		{
 			if (BoxIsland.IAP.IAPController.State == BoxIsland.IAP.StoreState.Initialized)
 			{

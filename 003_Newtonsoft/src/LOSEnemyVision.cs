@@ -152,8 +152,8 @@ public class LOSEnemyVision : MonoBehaviour
             if (!objects.Contains(tile))
                 continue;
 
-            var obj = objects[tile];
-            var isObscured = !_nonObscuringObjects.Contains(obj.Type);
+            var boardObject = objects[tile];
+            var isObscured = !_nonObscuringObjects.Contains(boardObject.Type);
 
             if (isObscured)
                 return true;
@@ -186,11 +186,11 @@ public class LOSEnemyVision : MonoBehaviour
         else if (_visionLength != tilesCovered.Count)
         {
             // A one-tile change while obscured is tweened now; larger changes wait for a trigger.
-            var closerByTile = Math.Abs(tilesCovered.Count - _visionLength) == 1;
+            var changedByOneTile = Math.Abs(tilesCovered.Count - _visionLength) == 1;
 
             _visionLength = tilesCovered.Count;
 
-            if (_visionObscured && closerByTile)
+            if (_visionObscured && changedByOneTile)
             {
                 ResizeVision(false);
                 return;

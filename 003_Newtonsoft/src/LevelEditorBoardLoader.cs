@@ -16,7 +16,7 @@ public class LevelEditorBoardLoader : MonoBehaviour {
 
 	private LevelEditorController _levelEditor;
 	private LevelInfo _selectedLevel;
-    private Dictionary<string, Toggle> fileNames = new Dictionary<string, Toggle>();
+    private Dictionary<string, Toggle> _togglesBySearchKey = new Dictionary<string, Toggle>();
 	private ToggleGroup _toggleGroup;
 
 	public void loadBoards()
@@ -55,7 +55,7 @@ public class LevelEditorBoardLoader : MonoBehaviour {
 
             // Key is pack name plus board name with no separator, in the query's form, so
             // "pack1 board" matches pack "Pack1", board "Board".
-            fileNames[SearchForm(selectedLevel.LevelPackName + selectedLevel.Name)] = boardSelector;
+            _togglesBySearchKey[SearchForm(selectedLevel.LevelPackName + selectedLevel.Name)] = boardSelector;
 
         }
 	}
@@ -100,9 +100,9 @@ public class LevelEditorBoardLoader : MonoBehaviour {
         // The query takes the key's form; an empty query matches and shows every board.
         queryString = SearchForm(queryString);
 
-        foreach(KeyValuePair<string, Toggle> boards in fileNames)
+        foreach(KeyValuePair<string, Toggle> entry in _togglesBySearchKey)
         {
-            boards.Value.gameObject.SetActive(boards.Key.Contains(queryString));
+            entry.Value.gameObject.SetActive(entry.Key.Contains(queryString));
         }
     }
 }

@@ -151,12 +151,12 @@ public class LevelEditorController : MonoBehaviour
     /// </summary>
     void MoveBoardToCenter(GameObject boardRoot, int boardHeight, int boardWidth)
     {
-        float height = 0f;
+        float offsetHeight = 0f;
         if (EnvironmentController.CurrentEnvironment != EnvironmentType.ForestDark)
         {
-            height = (10 - boardHeight) / 2f;
+            offsetHeight = (BoxIsland.Manager.LevelManager.MAX_ENVIRONMENT_BOARD_HEIGHT - boardHeight) / 2f;
         }
-        boardRoot.transform.position = new Vector3((7 - boardWidth) / 2f, boardRoot.transform.position.y, height);
+        boardRoot.transform.position = new Vector3((BoxIsland.Manager.LevelManager.MAX_ENVIRONMENT_BOARD_WIDTH - boardWidth) / 2f, boardRoot.transform.position.y, offsetHeight);
     }
 
     #endregion
@@ -538,7 +538,7 @@ public class LevelEditorController : MonoBehaviour
         _operationRedoHistory.Clear();
         // Restores the floor board under the new 3x3 board.
         _boardHistory.Push(new BoxesGameBoard());
-        CurrentBoard = new BoxesGameBoard(3, 3);
+        CurrentBoard = new BoxesGameBoard(DEFAULT_BOARD_WIDTH, DEFAULT_BOARD_HEIGHT);
         MapToUnityBoard(CurrentBoard);
         SaveSession();
     }

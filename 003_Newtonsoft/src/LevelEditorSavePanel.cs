@@ -34,7 +34,7 @@ public class LevelEditorSavePanel : MonoBehaviour
     /// Set once MakeToolboxList has run, so Start does not rebuild the toolbox list when SetLevel
     /// already filled it.
     /// </summary>
-    private bool _hasLoadedBoardList;
+    private bool _hasLoadedToolboxList;
 
     public int OptimalTokenCount { get; set; }
 
@@ -67,7 +67,7 @@ public class LevelEditorSavePanel : MonoBehaviour
 
     private void Start()
     {
-        if (!_hasLoadedBoardList)
+        if (!_hasLoadedToolboxList)
         {
             FileName = string.Empty;
             MakeToolboxList(new Dictionary<ActionType, int>());
@@ -102,7 +102,7 @@ public class LevelEditorSavePanel : MonoBehaviour
 
     private void MakeToolboxList(Dictionary<ActionType, int> selected)
     {
-        _hasLoadedBoardList = true;
+        _hasLoadedToolboxList = true;
         // DestroyImmediate is needed here because Destroy is deferred and childCount would never
         // reach zero, looping forever.
         while (ToolboxComponentPanel.transform.childCount > 0)
@@ -321,7 +321,7 @@ public class LevelEditorSavePanel : MonoBehaviour
 
     public void SetLevel(LevelInfo selectedLevel)
     {
-        // Rebuilding the toolbox first sets _hasLoadedBoardList, so a later Start leaves this
+        // Rebuilding the toolbox first sets _hasLoadedToolboxList, so a later Start leaves this
         // level's selection in place.
         MakeToolboxList(selectedLevel.ToolBoxSetup.ToDictionary(i => i.Key, i => i.Value));
 
@@ -345,27 +345,27 @@ public class LevelEditorSavePanel : MonoBehaviour
                     @"(¤(\\u[a-zA-Z0-9]{4}|\\[^u]|[^\\¤])*¤(\s*:)?|\b(true|false|null)\b|-?\d+(?:\.\d*)?(?:[eE][+\-]?\d+)?)".Replace('¤', '"'),
         match =>
         {
-            var cls = "brown";
+            var color = "brown";
             if (Regex.IsMatch(match.Value, @"^¤".Replace('¤', '"')))
             {
                 if (Regex.IsMatch(match.Value, ":$"))
                 {
-                    cls = "Grey";
+                    color = "Grey";
                 }
                 else
                 {
-                    cls = "brown";
+                    color = "brown";
                 }
             }
             else if (Regex.IsMatch(match.Value, "true|false"))
             {
-                cls = "blue";
+                color = "blue";
             }
             else if (Regex.IsMatch(match.Value, "null"))
             {
-                cls = "purple";
+                color = "purple";
             }
-            return "<color=\"" + cls + "\">" + match + "</color>";
+            return "<color=\"" + color + "\">" + match + "</color>";
         });
     }
 }

@@ -17,12 +17,12 @@ public class MailEventQueue : IMailEventQueue
     
     private List<EventRequest> GetEventList()
     {
-        var s = PlayerPrefs.GetString("StoredEvents", string.Empty);
-        if (string.IsNullOrEmpty(s))
+        var storedJson = PlayerPrefs.GetString("StoredEvents", string.Empty);
+        if (string.IsNullOrEmpty(storedJson))
         {
             return new List<EventRequest>();
         }
-        return JsonConvert.DeserializeObject<List<EventRequest>>(s);
+        return JsonConvert.DeserializeObject<List<EventRequest>>(storedJson);
     }
 
     private void SetEventList(List<EventRequest> list)
@@ -66,14 +66,14 @@ public class MailEventQueue : IMailEventQueue
     /// </summary>
     public EventRequest EventPop()
     {
-        EventRequest temp = null;
+        EventRequest poppedEvent = null;
         var list_Copy = GetEventList();
         if (list_Copy.Count > 0)
         {
-            temp = list_Copy[0];
+            poppedEvent = list_Copy[0];
             list_Copy.RemoveAt(0);
             SetEventList(list_Copy);
         }
-        return temp;
+        return poppedEvent;
     }
 }

@@ -182,14 +182,14 @@ public class OnStartToken : SimpleToken
 	/// </summary>
 	public int AssembleTokenTree(string actionTreeCode)
 	{
-        var tokenTreeRoot = BoxesParser.ParseTree(actionTreeCode);
+        var actionTreeRoot = BoxesParser.ParseTree(actionTreeCode);
 
         UIController.HidePlayButton();
         // Spawning stays off until the last lock lands, so players cannot add tokens while the
         // preset chain animates.
         UIController.ToolBox.AllowTokenSpawning = false;
 
-        AToken tokenTreeRootToken = ConstructNode(tokenTreeRoot, _placement);
+        AToken tokenTreeRootToken = ConstructNode(actionTreeRoot, _placement);
 
         // Tokens are hidden here and shown one by one as each falls in.
         foreach (AToken child in tokenTreeRootToken.GetAllChildTokens())
@@ -205,7 +205,7 @@ public class OnStartToken : SimpleToken
 		firstAvailablePlacement.AllowTokensToAttach = true;
 		TokenPoolController.TimeStampForLastTokenInteraction = Time.time;
 
-        return tokenTreeRoot.Size;
+        return actionTreeRoot.Size;
     }
 
     private AToken ConstructNode(IActionTreeNode<BoxesGameBoard,ABoxesAction> node, IPlacement placement)
@@ -261,11 +261,11 @@ public class OnStartToken : SimpleToken
         return twoBranchToken;
     }
 
-    private static void AttachTokenToPlacement(ActionType TokenType, IPlacement placement, AToken token)
+    private static void AttachTokenToPlacement(ActionType tokenType, IPlacement placement, AToken token)
     {
         // Attaching is allowed just for this call and then closed again, so the preset slot stays
         // locked to players afterward.
-        token.Setup(TokenType, TokenInteractionType.Preassembled);
+        token.Setup(tokenType, TokenInteractionType.Preassembled);
         placement.AllowTokensToAttach = true;
         placement.AttachChild(token);
         placement.ClosePlacement(true);

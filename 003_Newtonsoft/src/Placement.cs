@@ -61,8 +61,8 @@ public class Placement : UIBehaviour, IPlacement
 		// token's default chain.
 		if (TokenInPlacement != null)
 		{
-			IPlacement tinyTokenPlacement = LastDefaultPlacement(tokenToAttach);
-			tinyTokenPlacement.AttachChild(TokenInPlacement);
+			IPlacement lastPlacement = LastDefaultPlacement(tokenToAttach);
+			lastPlacement.AttachChild(TokenInPlacement);
 
             TokenInPlacement.transform.localPosition = new Vector3(0, -DEFAULT_HEIGHT);
 		}
@@ -151,10 +151,10 @@ public class Placement : UIBehaviour, IPlacement
     {
         if (TokenInPlacement)
         {
-            var oldParent = TokenInPlacement;
+            var leavingToken = TokenInPlacement;
             // Snaps open to the leaving token's height, so the layout does not jump while it is
             // dragged away.
-            OpenPlacement(oldParent, true);
+            OpenPlacement(leavingToken, true);
 			TokenInPlacement = null;
         }
     }

@@ -35,7 +35,7 @@ public static class PrefabRegistry {
         {
             Transform transform = prefab.transform;
             // The copy takes the prefab's own stored position and rotation.
-            GameObject gameObject = Object.Instantiate(prefab, transform.position, transform.rotation) as GameObject;
+            GameObject gameObject = Object.Instantiate(prefab, transform.position, transform.rotation);
             TComp component = gameObject.GetComponent<TComp>();
 
             // The error is only logged: the instance stays in the scene and null is returned.

@@ -58,9 +58,9 @@ public class ResultRoadStar : MonoBehaviour {
 		IsFilling
 	}
 
-	internal void AnimateTo (Transform transform)
+	internal void AnimateTo (Transform target)
 	{
-		iTween.MoveTo(gameObject, transform.position, ANIMATE_MOVE_TIME);
-		iTween.ScaleTo(gameObject, transform.localScale, ANIMATE_MOVE_TIME);
+		iTween.MoveTo(gameObject, target.position, ANIMATE_MOVE_TIME);
+		iTween.ScaleTo(gameObject, target.localScale, ANIMATE_MOVE_TIME);
 	}
 }
