@@ -182,8 +182,8 @@ public class CameraController : MonoBehaviour
         }
         else if (posZ - TILT_THRESHOLD < _minZ) {
             float ratio = (_minZ + TILT_THRESHOLD - posZ) / TILT_THRESHOLD;
-            float distFromMax = (_rotX - MIN_TILT_ANGLE);
-            newRotX = _rotX - ratio * distFromMax;
+            float distFromMin = (_rotX - MIN_TILT_ANGLE);
+            newRotX = _rotX - ratio * distFromMin;
         }
         if (posX + TILT_THRESHOLD > _maxX) {
             float ratio = (posX + TILT_THRESHOLD - _maxX) / TILT_THRESHOLD;
@@ -200,11 +200,11 @@ public class CameraController : MonoBehaviour
     }
 
     static Vector3 GetZoomVector(int boardWidth) {
-        var defaultBoardSizeAt16_9 = UIController.AspectRatio == AspectRatio.RATIO_1_5 ? ZOOM_FOR_16_9_Aspect : ZOOM_FOR_4_3_Aspect;
+        var baseZoom = UIController.AspectRatio == AspectRatio.RATIO_1_5 ? ZOOM_FOR_16_9_Aspect : ZOOM_FOR_4_3_Aspect;
         // Zoom grows by 0.1 per tile of width: a width of 7 at 16:9 gives 0.5 + 0.7 = 1.2.
         var scaleDifference = boardWidth/10.0f;
 
-        var boardScale = defaultBoardSizeAt16_9 + scaleDifference;
+        var boardScale = baseZoom + scaleDifference;
         return new Vector3(boardScale, boardScale, boardScale);
     }
 
@@ -216,11 +216,11 @@ public class CameraController : MonoBehaviour
 
     private Vector3 GetCenterCameraPositionOverBoard(int width) {
         var centerTilePosition = GetCenterTilePosition(width);
-        var camera = Camera.transform;
-        var centerCameraPosition = camera.position;
-        centerCameraPosition.x = camera.localPosition.x + centerTilePosition.x;
-        centerCameraPosition.y = camera.localPosition.y;
-        centerCameraPosition.z = centerTilePosition.z + camera.localPosition.z;
+        var cameraTransform = Camera.transform;
+        var centerCameraPosition = cameraTransform.position;
+        centerCameraPosition.x = cameraTransform.localPosition.x + centerTilePosition.x;
+        centerCameraPosition.y = cameraTransform.localPosition.y;
+        centerCameraPosition.z = centerTilePosition.z + cameraTransform.localPosition.z;
         return centerCameraPosition;
     }
 

@@ -84,11 +84,11 @@ public class ColorPicker : MonoBehaviour
         ParseSprites();
         Func<ColorButton, UnityEngine.Events.UnityAction> unityEventMethod = button => new UnityEngine.Events.UnityAction(() => ColorPalletClicked(button));
 
-        foreach (var item in ColorButtons.Select(i => i.Value))
+        foreach (var colorButton in ColorButtons.Select(i => i.Value))
         {
-            item.GetComponent<Button>().onClick.AddListener(unityEventMethod(item));
-            var sprite = GetSpriteForCondition(item.conditionType).ButtonBackground;
-            item.GetComponent<Image>().sprite = sprite;
+            colorButton.GetComponent<Button>().onClick.AddListener(unityEventMethod(colorButton));
+            var sprite = GetSpriteForCondition(colorButton.conditionType).ButtonBackground;
+            colorButton.GetComponent<Image>().sprite = sprite;
         }
     }
 
@@ -144,8 +144,7 @@ public class ColorPicker : MonoBehaviour
         if (conditionType == ConditionType.None)
             return new ConditionalSprites();
 
-        ConditionalSprites sprites = Mapping[new EnvironmentConditionMap(conditionType, envType)];
-        return sprites;
+        return Mapping[new EnvironmentConditionMap(conditionType, envType)];
     }
 
     /// <summary>
@@ -226,8 +225,8 @@ public class ColorPicker : MonoBehaviour
     public void FillMissingColorConditions(IEnumerable<TwoBranchToken> tokensMissingColorCondition)
     {
         _tokensMissingColorCondition.Clear();
-        foreach (var item in tokensMissingColorCondition)
-            _tokensMissingColorCondition.Enqueue(item);
+        foreach (var token in tokensMissingColorCondition)
+            _tokensMissingColorCondition.Enqueue(token);
 
         NextConditionLessToken();
     }

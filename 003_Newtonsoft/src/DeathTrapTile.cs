@@ -29,14 +29,14 @@ internal class DeathTrapTile : Tile, IInteractableWorldObject
                 EnvironmentController.PlayFallThroughTrapParticles(transform.position);
 
             EnvironmentController.PlayFallThroughTrapSound(movableObject.Type, false);
-            movableObject.ShrinkAndDestroy(0, 2f);
+            movableObject.ShrinkAndDestroy(FALL_SHRINK_DELAY, FALL_SHRINK_TIME);
         }
         else if (Type == TileType.CollisionDeathTrapTile)
         {
             // Collider is disabled first so the object cannot trigger again during its delayed
             // shrink.
             other.enabled = false;
-            movableObject.ShrinkAndDestroy(COLLISION_SHRINK_DELAY, 1f);
+            movableObject.ShrinkAndDestroy(COLLISION_SHRINK_DELAY, COLLISION_SHRINK_TIME);
 
             EnvironmentController.PlayCollisionTrapSound(movableObject.Type);
             EnvironmentController.PlayCollisionTrapParticles(transform.position);

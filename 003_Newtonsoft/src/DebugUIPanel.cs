@@ -66,13 +66,12 @@ public class DebugUIPanel : UIBehaviour
         token.ShowSelectedGlow();
         activeToken = token;
 
-        var eToken = token as TwoBranchToken;
-        if (eToken)
+        var twoBranchToken = token as TwoBranchToken;
+        if (twoBranchToken)
         {
-            var val = _simulationController.CheckCurrentCondition();
-            var indicator = !val ? FalseIndicator : TrueIndicator;
-            var pos = eToken.ParameterPicker.transform.position;
-            indicator.transform.position = pos;
+            var conditionResult = _simulationController.CheckCurrentCondition();
+            var indicator = !conditionResult ? FalseIndicator : TrueIndicator;
+            indicator.transform.position = twoBranchToken.ParameterPicker.transform.position;
             indicator.CrossFadeAlpha(1, TRUE_FALSE_INDICATOR_FADE_TIME, false);
         }
     }

@@ -179,7 +179,7 @@ public class DownloadController : MonoBehaviour
 	{	
 		if(_downloadScreen == null)
 		{
-			_downloadScreen = Instantiate(DownLoadScreenPrefab) as DownloadScreenUI;
+			_downloadScreen = Instantiate(DownLoadScreenPrefab);
 			_downloadScreen.transform.SetParent(transform, false);
 			_downloadScreen.transform.SetAsFirstSibling();
 		}
@@ -455,8 +455,8 @@ public class DownloadController : MonoBehaviour
 	{
 		foreach(var env in environemnts)
 		{
-			string name = AssetBundleNameFor(env);
-			string bundleName = AssetBundleManager.GetAssetbundleVaraintName(name, new string[]{variant});
+			string baseBundleName = AssetBundleNameFor(env);
+			string bundleName = AssetBundleManager.GetAssetbundleVaraintName(baseBundleName, new string[]{variant});
 			yield return AssetBundleManager.LoadAssetBundle(bundleName);
 			AssetBundleManager.UnloadAssetBundle(bundleName);
 		}

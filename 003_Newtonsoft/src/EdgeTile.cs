@@ -23,11 +23,11 @@ public class EdgeTile : Tile, IInteractableWorldObject
         if (EnvironmentController.CurrentEnvironment == EnvironmentType.ForestDark)
         {
             var boardHeight = GameController.GameBoard.BoardHeight;
-            var allActiveTiles = GetActiveTile();
+            var activeTile = GetActiveTile();
 
             if (Location.Y == boardHeight || Location.Y == -1)
             {
-                allActiveTiles.SetActive(false);
+                activeTile.SetActive(false);
 
                 // The bottom row counts as the water drop for the fall sound.
                 IsWaterException = Location.Y == -1;
@@ -35,12 +35,12 @@ public class EdgeTile : Tile, IInteractableWorldObject
             else
             {
                 IsCollisionTile = true;
-                allActiveTiles.SetActive(true);
+                activeTile.SetActive(true);
 
-                var c = GetComponent<BoxCollider>();
+                var boxCollider = GetComponent<BoxCollider>();
                 // Side walls keep their collider on, so this tile's own trigger crushes what is
                 // pushed into them.
-                c.enabled = true;
+                boxCollider.enabled = true;
             }
         }
     }
@@ -57,7 +57,7 @@ public class EdgeTile : Tile, IInteractableWorldObject
             // Stops further triggers while the delayed shrink runs.
             other.enabled = false;
 
-            movableObject.ShrinkAndDestroy(COLLISION_SHRINK_DELAY, 1f);
+            movableObject.ShrinkAndDestroy(COLLISION_SHRINK_DELAY, COLLISION_SHRINK_TIME);
 
             EnvironmentController.PlayCollisionTrapSound(movableObject.Type);
             EnvironmentController.PlayCollisionTrapParticles(transform.position);
@@ -67,7 +67,7 @@ public class EdgeTile : Tile, IInteractableWorldObject
         {
             EnvironmentController.PlayFallThroughTrapSound(movableObject.Type, IsWaterException);
             EnvironmentController.PlayFallThroughTrapParticles(transform.position);
-            movableObject.ShrinkAndDestroy(0f, 2f);
+            movableObject.ShrinkAndDestroy(FALL_SHRINK_DELAY, FALL_SHRINK_TIME);
         }
 
         EnvironmentController.DyingObject = null;

@@ -71,7 +71,7 @@ public class EnvironmentController : MonoBehaviour {
 		{
 			for(int i = 0; i < PARTICLES_ARRAY_SIZE; ++i)
 			{
-				_particles[i] = Instantiate(particlesPrefab) as DeathTrapParticle;
+				_particles[i] = Instantiate(particlesPrefab);
 				_particles[i].gameObject.SetActive(false);
 				_particles[i].transform.SetParent(parent);
 			}
@@ -172,10 +172,10 @@ public class EnvironmentController : MonoBehaviour {
 	{
 		if(_fallThroughParticles != null)
 		{
-			var p = _fallThroughParticles.current;
-			p.gameObject.SetActive(true);
+			var particle = _fallThroughParticles.current;
+			particle.gameObject.SetActive(true);
 
-			p.PlayParticles(position);
+			particle.PlayParticles(position);
 		}
 	}
 
@@ -183,10 +183,10 @@ public class EnvironmentController : MonoBehaviour {
 	{
 		if(_collisionParticles != null)
 		{
-			var p = _collisionParticles.current;
-			p.gameObject.SetActive(true);
+			var particle = _collisionParticles.current;
+			particle.gameObject.SetActive(true);
 
-			p.PlayParticles(position);
+			particle.PlayParticles(position);
 		}
 	}
 
@@ -249,9 +249,9 @@ public class EnvironmentController : MonoBehaviour {
 		}
 	}
 
-	public static bool IsDyingObject(IMovableObject obj)
+	public static bool IsDyingObject(IMovableObject movableObject)
 	{
-		return obj != null && DyingObject == obj;
+		return movableObject != null && DyingObject == movableObject;
 	}
 
 	#region Particles	

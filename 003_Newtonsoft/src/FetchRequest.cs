@@ -7,18 +7,18 @@ using UnityEngine;
 /// </summary>
 public class FetchRequest<T> : CustomYieldInstruction where T : Object
 {
-    private ResourceRequest r1;
-    private AssetBundleLoadAssetOperation<T> r2;
+    private ResourceRequest _resourceRequest;
+    private AssetBundleLoadAssetOperation<T> _bundleRequest;
 
     public T Asset;
 
     public FetchRequest(ResourceRequest req)
     {
-        r1 = req;
+        _resourceRequest = req;
     }
     public FetchRequest(AssetBundleLoadAssetOperation<T> req)
     {
-        r2 = req;
+        _bundleRequest = req;
     }
 
     public override bool keepWaiting
@@ -26,21 +26,21 @@ public class FetchRequest<T> : CustomYieldInstruction where T : Object
         get
         {
             bool done = false;
-            if (r1 != null)
+            if (_resourceRequest != null)
             {
-                done = r1.isDone;
+                done = _resourceRequest.isDone;
                 if (done)
                 {
                     // The "as" cast gives null when the loaded object is not a T.
-                    Asset = r1.asset as T;
+                    Asset = _resourceRequest.asset as T;
                 }
             }
             else
             {
-                done = r2.IsDone();
+                done = _bundleRequest.IsDone();
                 if (done)
                 {
-                    Asset = r2.GetAsset();
+                    Asset = _bundleRequest.GetAsset();
                 }
             }
             return !done;

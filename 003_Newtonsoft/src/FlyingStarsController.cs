@@ -34,8 +34,8 @@ public class FlyingStarsController : MonoBehaviour
 		float delay = 0;
 		for(int i = 0; i < newStars; ++i)
 		{
-			_flyingStars[i].FlyTo(gate, button, delay, new Func<int, Action>(star => () => { 
-				StarHitGateSound.Play(star);
+			_flyingStars[i].FlyTo(gate, button, delay, new Func<int, Action>(starIndex => () => { 
+				StarHitGateSound.Play(starIndex);
 				gate.AddStar(); 
 			})(i));
 			
@@ -45,11 +45,11 @@ public class FlyingStarsController : MonoBehaviour
 		// Delay now equals the launch time of the last star.
 		delay -= FLYING_STARS_DELAY;
 		
-		float timeToNextAnimation = 0.4f;
+		float timeToNextAnimation = FlyingStar.STAR_ANIMATION_TIME;
 		// The wobble is skipped only when a single star opens the gate.
 		if (shutter == false || newStars > 1)
 		{
-			StartCoroutine(Utils.Wait(0.4f, () => { gate.Wooble(); }));
+			StartCoroutine(Utils.Wait(FlyingStar.STAR_ANIMATION_TIME, () => { gate.Wooble(); }));
 			timeToNextAnimation += Mathf.Max(delay, gate.WoobleAnimation.length);
 		}
 		

@@ -89,17 +89,17 @@ public class GameController : MonoBehaviour
 
 	public static void StartTutorials()
 	{
-		var tc = UIController.AgnosticTutorialController;
-		if(tc != null)
+		var tutorialController = UIController.AgnosticTutorialController;
+		if(tutorialController != null)
 		{
 			if(LevelManager.CurrentLevelInfo.IsForcedTutorial 
 			   && LevelManager.CurrentLevelInfo.Solution != string.Empty)
 			{
-				tc.Setup(BoxesParser.ParseTree(LevelManager.CurrentLevelInfo.Solution));
+				tutorialController.Setup(BoxesParser.ParseTree(LevelManager.CurrentLevelInfo.Solution));
 			}
 			else
 			{
-				tc.Setup(null);
+				tutorialController.Setup(null);
 			}
 		}
 	}
@@ -202,11 +202,11 @@ public class GameController : MonoBehaviour
 		// otherwise the level is completed.
 		SimulationController.StartSimulation(tree, GameBoard, () => {
 
-			var currentLevel = LevelManager.CurrentLevelInfo;
+			var currentLevelInfo = LevelManager.CurrentLevelInfo;
 			bool interrupted = SimulationController.UserInterrupted;
 			int tokenCount = tree.Size;
 			
-			int numberOfStars = GetNumberOfStars(currentLevel, interrupted, tokenCount);
+			int numberOfStars = GetNumberOfStars(currentLevelInfo, interrupted, tokenCount);
 			Managers.EventManager.LogSimulation(numberOfStars, tokenCount, interrupted);
 
 			if (numberOfStars == 0)

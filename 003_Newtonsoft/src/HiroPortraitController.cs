@@ -210,10 +210,9 @@ public class HiroPortraitController : MonoBehaviour
 	{
 		if (_instance == null) return;
 
-		AudioEmitter clip;
-		if (stars == 0) clip = _instance.LetDownSound.Play();
-		else if (stars == 1) clip = _instance.LuckySound.Play();
-		else if (stars == 2) clip = _instance.SurpriseBigSound.Play();
-		else clip = _instance.WoohSound.Play();
+		if (stars == 0) _instance.LetDownSound.Play();
+		else if (stars == 1) _instance.LuckySound.Play();
+		else if (stars == 2) _instance.SurpriseBigSound.Play();
+		else _instance.WoohSound.Play();
 	}
 }
